@@ -1,0 +1,173 @@
+using UnityEngine;
+using DG.Tweening;
+
+
+public class Level1CanvasController : BaseUICanvas
+{
+    private float _benchBarItemMoveTime = 0.4F;
+
+    public RectTransform _viewCanvas;
+    public MissionProgressController _missionController;
+
+    public RectTransform[] _arrayClothTool;
+    public RectTransform[] _arrayMakeupTool;
+
+    public ToolEyebrow _toolEyebrow;
+    public ToolEyeshadow _toolEyeshadow;
+    public ToolBlusher _toolBlusher;
+
+    public RectTransform _itemContainerEyebrow;
+    public RectTransform _itemContainerEyeshadow;
+    public RectTransform _itemContainerBlusher;
+
+    public GameObject _clothTool;
+    public GameObject _makeupTool;
+
+    // Use this for initialization
+    void Start ()
+    {
+		
+	}
+	
+	// Update is called once per frame
+	void Update ()
+    {
+		
+	}
+
+    public void Init()
+    {
+        _clothTool.SetActive(false);
+        _makeupTool.SetActive(false);
+    }
+
+    private void InitTool()
+    {
+        this._toolEyebrow.UpdateUniquePaintTexture(null);
+        this._toolEyeshadow.UpdateUniquePaintTexture(null);
+        this._toolBlusher.UpdateUniquePaintTexture(null);
+    }
+
+
+    public void ShowClothBench()
+    {
+        _clothTool.SetActive(true);
+
+        // The bench background is resized per bench: 200 high for clothes, 770 for makeup.
+        RectTransform _rt = _bench.Find("Background").GetComponent<RectTransform>();
+        Vector2 _size = _rt.sizeDelta;
+        _size.y = 200;
+        _rt.sizeDelta = _size;
+
+        SetShowBench(true);
+
+        float _deltaX = -185.0F;
+        Sequence _seq = DOTween.Sequence();
+        // Tool items start 0.1 seconds before the bench bar finishes moving in.
+        _seq.AppendInterval(this._benchBarMoveTime - 0.1f);
+
+        float _intervalDelay = this._benchBarItemMoveTime /2;
+        for (int _i = 0; _i < this._arrayClothTool.Length; _i++)
+        {
+            RectTransform _toolItem = this._arrayClothTool[_i];
+            _toolItem.gameObject.SetActive(true);
+            AudioManager.Instance.PlaySoundEffect(ResPath.SFX_TOOL_ENTER, 1.0F, 0);
+            // Joined tweens all share the same delay, so items slide in together rather than
+            // staggered.
+            _seq.Join(_toolItem.DOAnchorPosX(_deltaX, this._benchBarItemMoveTime).From().SetEase(Ease.OutBack).SetDelay(_intervalDelay).OnStart(
+                ()=>{
+                    AudioManager.Instance.PlaySoundEffect(ResPath.SFX_TOOL_ENTER, 1.0F, 0);
+                }));
+        }
+    }
+
+    public void ShowMakeupBench()
+    {
+        _makeupTool.SetActive(true);
+
+        RectTransform _rt = _bench.Find("Background").GetComponent<RectTransform>();
+        Vector2 _size = _rt.sizeDelta;
+        _size.y = 770;
+        _rt.sizeDelta = _size;
+
+        SetShowBench(true);
+
+        float _deltaX = -185.0F;
+        Sequence _seq = DOTween.Sequence();
+        _seq.AppendInterval(this._benchBarMoveTime - 0.1f);
+        float _intervalDelay = this._benchBarItemMoveTime /2;
+        for (int _i = 0; _i < this._arrayMakeupTool.Length; _i++)
+        {
+            RectTransform _toolItem = this._arrayMakeupTool[_i];
+            _toolItem.gameObject.SetActive(true);
+            _seq.Join(_toolItem.DOAnchorPosX(_deltaX, this._benchBarItemMoveTime).From().SetEase(Ease.OutBack).SetDelay(_intervalDelay).OnStart(
+                () =>
+                {
+                    AudioManager.Instance.PlaySoundEffect(ResPath.SFX_TOOL_ENTER, 1.0F, 0);
+                }));
+
+        }
+
+        // Paint textures are reset only after every makeup tool has finished entering.
+        _seq.AppendCallback(() =>
+        {
+            this.InitTool();
+
+        });
+    }
+
+
+
+    protected override void TriggerSetShowBench(bool isShow)
+    {
+        base.TriggerSetShowBench(isShow);
+
+        // Each time the bench is shown or hidden, makeup tools already marked done get their done
+        // mark.
+        for (int _i = 0; _i < this._arrayMakeupTool.Length; _i++)
+        {
+            RectTransform _toolItem = this._arrayMakeupTool[_i];
+
+            this._missionController.CheckShowDoneMark(_toolItem.gameObject);
+        }
+    }
+
+    protected override void HideSidebarCallbackAction()
+    {
+        SetShowBench(true);
+    }
+
+
+
+
+
+    public void ShowEyebrowBar()
+    {
+        // Shows the bench, then hides it, and only after that opens the item bar, so the bar never
+        // overlaps the bench.
+        SetShowBenchWithCallback(true, () =>
+        { SetShowBenchWithCallback(false, () => { SetShowBar(true, _itemContainerEyebrow); }); });
+    }
+
+    public void ShowEyeshadowBar()
+    {
+        SetShowBenchWithCallback(true, () => { SetShowBenchWithCallback(false, () => { SetShowBar(true, _itemContainerEyeshadow); }); });
+    }
+
+    public void ShowBlusherBar()
+    {
+        SetShowBenchWithCallback(true, () => { SetShowBenchWithCallback(false, () => { SetShowBar(true, _itemContainerBlusher); }); });
+    }
+
+
+    public void ShowDesignLip()
+    {
+        // The design panel is spawned fresh each time and told which view to put the finished lip
+        // on.
+        Level1DesignCanvasController _designCanvasController = Instantiate<Level1DesignCanvasController>(Resources.Load<Level1DesignCanvasController>("Level1/Design/LipDesignCanvas")).GetComponent<Level1DesignCanvasController>();
+        _designCanvasController._target = this._viewCanvas;
+    }
+
+
+	
+}

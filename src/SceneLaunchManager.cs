@@ -1,0 +1,26 @@
+using UnityEngine;
+using System.Collections;
+
+
+public class SceneLaunchManager : GameSceneManager
+{
+    protected override void Init()
+    {
+    }
+
+    protected override void OnLoadingRemoved()
+    {
+        // The launch scene only hands straight on to the home scene through the default loading
+        // screen.
+        this.StartCoroutine(this.StartGame());
+    }
+
+    public IEnumerator StartGame()
+    {
+        // Delays the loading instantiation by a frame so the current scene finishes its first
+        // frame.
+        yield return new WaitForEndOfFrame();
+        Loading _loading = Instantiate<Loading>(Resources.Load<Loading>("LoadingDefault"));
+        _loading._nextSceneName = "SceneHome";
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Level4 畫眼影
+/// </summary>
+public class ToolEyeshadow : BaseTexturePaintTool
+{
+}

@@ -1,0 +1,155 @@
+using UnityEngine;
+using DG.Tweening;
+using LorrorioCreations.Extensions;
+
+/// <summary>
+/// Combing a "MessyHair" area for longer than _targetTriggerTime switches the hair sprites step by
+/// step from messy to clean.
+/// </summary>
+public class ToolLevel5Comb : MonoBehaviour {
+
+	[SerializeField]
+	protected UnityEngine.Events.UnityEvent _onTriggerDone = new UnityEngine.Events.UnityEvent();
+	public UnityEngine.Events.UnityEvent OnTriggerDone { get { return _onTriggerDone; } }
+	private bool _hasTriggerDone;
+	private float _triggerTime = -1;
+	public float _targetTriggerTime;
+	private bool _isHairCombDone;
+	public SpriteRenderer[] _arrayHairFront;
+	public SpriteRenderer[] _arrayHairBack;
+
+	private float _hairAreaWidth;
+	public bool IsHairCombDone
+	{
+		get
+		{
+			return _isHairCombDone;
+		}
+		set
+		{
+			_isHairCombDone = value;
+		}
+	}
+
+	// Use this for initialization
+	void Start () {
+		_isHairCombDone = false;
+		_hasTriggerDone = false;
+		_canFallMessy = true;
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	}
+
+	private void ChangeHair(int index)
+	{
+		// Index 0 has no earlier sprite to fade out, so valid steps run from 1 to Length-1.
+		if (index < 1 || index >= _arrayHairFront.Length)
+			return;
+		
+		SpriteRenderer _frontBeforeFront = _arrayHairFront [index - 1];
+		SpriteRenderer _frontBeforeBack = _arrayHairBack [index - 1];
+		SpriteRenderer _frontAfterFront = _arrayHairFront [index];
+		SpriteRenderer _frontAfterBack = _arrayHairBack [index];
+		Sequence mSequence = DOTween.Sequence ();
+		mSequence.AppendCallback (() => {
+			AudioManager.Instance.PlaySoundEffect (ResPath.SFX_SHINY, 1f, 0);
+			_frontAfterFront.enabled = true;
+			_frontAfterBack.enabled = true;
+			_frontAfterFront.DOFade (0.8f, 0.6f).From ();
+			_frontAfterBack.DOFade (0.8f, 0.6f).From ();
+		});
+		mSequence.AppendInterval (0.3f);
+		mSequence.AppendCallback (() => {			
+			_frontBeforeFront.DOFade (0f, 0.3f);
+			_frontBeforeBack.DOFade (0f, 0.3f);
+		});
+	}
+
+	private void MessyToClean()
+	{
+		float perTime = 1.2f;
+		_isHairCombDone = true;
+		Sequence mSequence = DOTween.Sequence ();
+		mSequence.AppendCallback (() => {
+			ChangeHair(1);
+		});
+		mSequence.AppendInterval (perTime);
+		mSequence.AppendCallback (() => {
+			ChangeHair(2);
+		});
+		mSequence.AppendInterval (perTime);
+		mSequence.AppendCallback (() => {
+			ChangeHair(3);
+			// OnTriggerDone fires at the third step, before the fourth change has played.
+			OnTriggerDone.Invoke();
+		});
+		mSequence.AppendInterval (perTime);
+		mSequence.AppendCallback (() => {
+			ChangeHair(4);
+		});
+	}
+
+	public void OnHairAreaTrigger(CollisionTriggerTool tool)
+	{
+		if (!tool.CurrentCollider) 
+			return;
+		if (!tool.CurrentCollider.gameObject.activeSelf)
+			return;
+		GameObject obj = tool.CurrentCollider.gameObject;
+		if (obj.tag != "MessyHair")
+			return;
+		// -1 means the comb is not in the hair area; the first contact only starts the timer.
+		if (_triggerTime == -1) {
+			_triggerTime = Time.time;
+		} else {
+			ShowHairFall (obj.transform);
+			
+			if (!_isHairCombDone && !_hasTriggerDone) {
+				if (Time.time - _triggerTime > _targetTriggerTime) {
+					DestroyImmediate (obj.GetComponent<BoxCollider2D> (), true);
+					_hasTriggerDone = true;
+					MessyToClean ();
+				}
+			}
+		}
+	}
+	private bool _canFallMessy = true;
+	private void ShowHairFall(Transform hair)
+	{
+		if (!_canFallMessy) {
+			return;
+		}
+		_canFallMessy = false;
+		var asset = Resources.Load<Transform> ("Level1/MessyHairFall");
+		var messy = Instantiate (asset);
+		// _hairAreaWidth is never set here, so it stays 0 and every strand spawns at x = 0.
+		float xxx = _hairAreaWidth / 2;
+		messy.SetParent (hair);
+		messy.localPosition = new Vector3 (UnityEngine.Random.Range (0, xxx) - xxx / 2, 0, 0);
+		float scale = UnityEngine.Random.Range (0.4f, 1f);
+		messy.localScale = new Vector3(scale, scale, 1);
+		float duartion = 3f;
+		Sequence mSequence = DOTween.Sequence ();
+		mSequence.Append (messy.DOLocalMoveY(-5, duartion));
+		mSequence.Join(messy.GetComponent<SpriteRenderer>().DOFade(0.1f, duartion).SetEase(Ease.OutSine));
+		mSequence.Join(messy.DOLocalRotate(new Vector3(0, 0, 82), duartion, RotateMode.Fast));
+		mSequence.AppendCallback (()=>{
+			DestroyImmediate(messy.gameObject, true);
+		});
+		// Allows at most one falling strand every 0.8 seconds.
+		Sequence mseqDelay = DOTween.Sequence ();
+		mseqDelay.AppendInterval (0.8f);
+		mseqDelay.AppendCallback (()=>{
+			_canFallMessy = true;
+		});
+	}
+
+	public void OnHairAreaOutTrigger()
+	{
+		// Leaving the area resets the timer, so the combing time has to be continuous.
+		_triggerTime = -1;
+		_hasTriggerDone = false;
+	}
+}
