@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using DG.Tweening;
 using UnityEngine.EventSystems;
-using GDGeek;
 
 public class BubbleCleanTool : BaseTool
 {

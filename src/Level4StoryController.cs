@@ -2,7 +2,6 @@ using UnityEngine;
 using CallbackType;
 using UnityEngine.UI;
 using DG.Tweening;
-using UnityEngine.Assertions.Must;
 using Spine.Unity;
 
 /// <summary>

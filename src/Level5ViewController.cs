@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using TouchScript.Gestures;
 using UnityEngine.Events;
 
 /// <summary>

@@ -105,8 +105,9 @@ public class MapViewController : MonoBehaviour {
 		}));
 		
 		// A level index above the one first recorded plays an unlock pop on that level's spot,
-		// which is at list index level minus one.
-		if (GameManager.Instance.CurrentLevelIndex > _lastLevelIndex) {
+		// which is at list index level minus one. After level 8 the index is 9, past the last
+		// spot: there is no spot to unlock then.
+		if (GameManager.Instance.CurrentLevelIndex > _lastLevelIndex && GameManager.Instance.CurrentLevelIndex <= _listSpot.Count) {
 			mySequence.AppendInterval(0.3f);
 			mySequence.AppendCallback(()=>{
 				// Unlock new scene

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine.UI;
-using UnityEngine.Audio;
 using UnityEngine.Events;
 using System.Xml.Serialization;
 

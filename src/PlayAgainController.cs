@@ -1,7 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 
-using TealiumUnity;
 
 /// <summary>
 /// Play again popup; reports the choice through Callback once it has closed.

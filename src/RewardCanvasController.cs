@@ -232,9 +232,9 @@ public class RewardCanvasController : MonoBehaviour
         });
         sequence.AppendCallback(() =>
         {
-            // Random.Range with ints excludes the upper bound, so with 18 paths it returns 0 to
-            // 16.
-            int index1 = UnityEngine.Random.Range(0, _arrayRewardItemPath.Length - 1);
+            // Random.Range with ints excludes the upper bound, so the length itself is the bound:
+            // with 18 paths it returns 0 to 17.
+            int index1 = UnityEngine.Random.Range(0, _arrayRewardItemPath.Length);
             string url = _arrayRewardItemPath[index1];
 
             // Index 12 gives "Design_Paint_Decoration_SidebarItem_2"; index 3 gives

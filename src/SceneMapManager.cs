@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
-using PersonaUI;
 
 /// <summary>
 /// Map scene: walks to a chosen entry, zooms the map in and loads the level or opens the shop.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using LorrorioCreations.Extensions;
 
 /// <summary>
 /// Replaces each wrinkle the tool touches with a cream sprite that fades out; the mission completes

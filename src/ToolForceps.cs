@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using LorrorioCreations.Extensions;
 
 /// <summary>
 /// Two-step loop: pick up a stray eyebrow hair, then drop it on the plate. _hasPickUpMessy and
@@ -65,6 +64,8 @@ public class ToolForceps : MonoBehaviour {
 		Sequence mSequence = DOTween.Sequence ();
 		mSequence.AppendCallback (()=>{
 			_messyEyebrow.gameObject.SetActive(true);
+			// Its collider, off since the pickup, comes back so the hair can be picked again.
+			_messyEyebrow.GetComponent<BoxCollider2D> ().enabled = true;
 			_messyOnTool.enabled = false;
 		});
 		mSequence.Append (_messyOnTool.GetComponent<RectTransform> ().DOScale (Vector3.one, 0.1f).From ().SetEase (Ease.OutBack));

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using LorrorioCreations.Extensions;
 
 /// <summary>
 /// Combing a "MessyHair" area for longer than _targetTriggerTime switches the hair sprites step by
@@ -100,9 +99,11 @@ public class ToolLevel5Comb : MonoBehaviour {
 		GameObject obj = tool.CurrentCollider.gameObject;
 		if (obj.tag != "MessyHair")
 			return;
-		// -1 means the comb is not in the hair area; the first contact only starts the timer.
+		// -1 means the comb is not in the hair area; the first contact only starts the timer and
+		// records the area's width.
 		if (_triggerTime == -1) {
 			_triggerTime = Time.time;
+			_hairAreaWidth = obj.GetComponent<BoxCollider2D> ().size.x;
 		} else {
 			ShowHairFall (obj.transform);
 			
@@ -124,7 +125,7 @@ public class ToolLevel5Comb : MonoBehaviour {
 		_canFallMessy = false;
 		var asset = Resources.Load<Transform> ("Level1/MessyHairFall");
 		var messy = Instantiate (asset);
-		// _hairAreaWidth is never set here, so it stays 0 and every strand spawns at x = 0.
+		// Strands spread around the area's centre by its width, set on first contact.
 		float xxx = _hairAreaWidth / 2;
 		messy.SetParent (hair);
 		messy.localPosition = new Vector3 (UnityEngine.Random.Range (0, xxx) - xxx / 2, 0, 0);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using LorrorioCreations.Extensions;
 
 /// <summary>
 /// Pimple popup that zooms a magnifier onto the chosen pimple, pops it on click, and closes.

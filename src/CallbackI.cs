@@ -1,0 +1,7 @@
+namespace CallbackType
+{
+    /// <summary>
+    /// A callback taking an index.
+    /// </summary>
+    public delegate void CallbackI(int index);
+}

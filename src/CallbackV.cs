@@ -1,0 +1,7 @@
+namespace CallbackType
+{
+    /// <summary>
+    /// A "done" callback with no argument.
+    /// </summary>
+    public delegate void CallbackV();
+}

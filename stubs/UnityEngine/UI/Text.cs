@@ -1,0 +1,10 @@
+// Stand-in for Unity UI's Text (plain: the string; nothing is drawn).
+namespace UnityEngine.UI
+{
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] protected string m_Text = "";
+
+        public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
+    }
+}

@@ -1,0 +1,84 @@
+// Shared test helper: builds the objects a job's code looks up, sets Inspector fields, steps the clock.
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest
+{
+    protected GameTest()
+    {
+        EngineLoop.Reset();
+        UnityEngine.Random.InitState(1);
+        BaseTool._currentTool = null;
+    }
+
+    // A new object (with a RectTransform, as in a canvas) holding T. Parent is optional.
+    protected static T Make<T>(string name = null, Component parent = null) where T : Component
+    {
+        GameObject go = new GameObject(name ?? typeof(T).Name);
+        RectTransform rt = go.AddComponent<RectTransform>();
+        if (parent != null) rt.SetParent(parent.transform);
+        return go.AddComponent<T>();
+    }
+
+    protected static RectTransform Rect(string name, Component parent = null)
+    {
+        return Make<RectTransform>(name, parent);
+    }
+
+    // A prefab in the Resources table: built without messages, then registered.
+    protected static T Prefab<T>(string path, Action<T> build = null) where T : Component
+    {
+        GameObject go = new GameObject(path);
+        go.SetActive(false);
+        go.AddComponent<RectTransform>();
+        T c = go.AddComponent<T>();
+        build?.Invoke(c);
+        Resources.Register(path, go);
+        go.SetActive(true);
+        return c;
+    }
+
+    // Sets an Inspector field (private or inherited) by name.
+    protected static void Set(object target, string field, object value)
+    {
+        Field(target.GetType(), field).SetValue(target, value);
+    }
+
+    protected static V Get<V>(object target, string field)
+    {
+        return (V)Field(target.GetType(), field).GetValue(target);
+    }
+
+    // Calls a method a button, an event or Unity would call (private ones too).
+    protected static object Call(object target, string method, params object[] args)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+            foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (m.Name == method && m.GetParameters().Length == args.Length)
+                    return m.Invoke(target, args);
+        throw new MissingMethodException(target.GetType().Name, method);
+    }
+
+    protected static void Run(float seconds) => EngineLoop.Run(seconds);
+
+    protected static void Step(int frames = 1) => EngineLoop.Step(frames);
+
+    protected static PointerEventData Touch(float x, float y) => new PointerEventData(null) { position = new Vector2(x, y) };
+
+    protected static void NoErrors() => Assert.Empty(Debug.Errors);
+
+    private static FieldInfo Field(Type type, string name)
+    {
+        for (Type t = type; t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null) return f;
+        }
+        throw new MissingFieldException(type.Name, name);
+    }
+}
