@@ -1,12 +1,18 @@
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 /// <summary>
 /// A tool that opens a popup when it is dropped on a target collider. The target's collider stays
 /// off and the tool cannot be dragged while the popup is open; subclasses hand PopupClose to the
-/// panel as its CloseCallback and turn the collider back on there.
+/// panel as its CloseCallback and turn the collider back on there. A panel closed done raises
+/// _onTriggerDone (the scene's MissionDone).
 /// </summary>
 public class BaseTriggerPopupTool : CollisionTriggerTool {
+  [SerializeField]
+  protected UnityEvent _onTriggerDone = new UnityEvent ();
+  public UnityEvent OnTriggerDone { get { return _onTriggerDone; } }
+
   protected override void OnDragToolEnd (UGUIDrag drag, PointerEventData eventData) {
     base.OnDragToolEnd (drag, eventData);
     Collider2D target = CurrentCollider;
@@ -25,6 +31,9 @@ public class BaseTriggerPopupTool : CollisionTriggerTool {
   protected virtual void PopupClose (bool isDone) {
     if (null != _drag) {
       _drag.IsCanDrag = true;
+    }
+    if (isDone) {
+      _onTriggerDone.Invoke ();
     }
   }
 }

@@ -81,4 +81,26 @@ public abstract class GameTest
         }
         throw new MissingFieldException(type.Name, name);
     }
+
+    // Level scenes 2-8: lock handler (element 0 the level lock), shop and more-games buttons, and a plain
+    // reward prefab "Reward" (the popup itself is J13's), set on the scene manager. Returns the level lock.
+    protected static GameObject LevelParts(GameSceneManager manager)
+    {
+        LockItemHandler lockHandler = Make<LockItemHandler>("LockItemHandler", manager);
+        GameObject levelLock = Rect("LevelLock", lockHandler).gameObject;
+        lockHandler._arrayLockItem = new[] { levelLock };
+        levelLock.SetActive(false);
+        Set(manager, "_lockItemHandler", lockHandler);
+        Set(manager, "_btnShop", Rect("BtnShop", manager));
+        Set(manager, "_btnMoreGame", Rect("BtnMoreGame", manager));
+        Set(manager, "_prefabRewardCanvas", Prefab<Canvas>("Reward").gameObject);
+        return levelLock;
+    }
+
+    // The level gate (J10) as a player opens it: the next levels purchase is paid, then the open shop's buy button.
+    protected static void BuyLevels()
+    {
+        PluginManager.Instance.billingPlugin.ApproveNextPurchase(ShopController.GetProductId(UnlockManager.IAP_TYPE.LEVELS));
+        UnityEngine.Object.FindObjectOfType<ShopController>().OnClickBuyLevels();
+    }
 }

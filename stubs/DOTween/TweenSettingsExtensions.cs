@@ -87,8 +87,10 @@ namespace DG.Tweening
     {
         // complete: jump to the end first (OnComplete fires; a sequence's own callbacks are skipped).
         // A tween inside a sequence is not killed on its own.
+        // A null tween is ignored, as DOTween only logs it.
         public static void Kill(this Tween t, bool complete = false)
         {
+            if (t == null) return;
             t.DoKill(complete);
         }
     }
