@@ -100,8 +100,7 @@ public class GameSceneManager : MonoBehaviour
 
     /// <summary>
     /// Every scene calls this on entry: records the screen name, starts the scene's background
-    /// music, listens to the banner's coming and going and, when asked, shows an interstitial
-    /// (never after no-ads was bought).
+    /// music, listens to the ads' coming and going and, when asked, shows an interstitial.
     /// </summary>
     protected void EnterModule(string screenName, bool showInterstitial)
     {
@@ -120,7 +119,7 @@ public class GameSceneManager : MonoBehaviour
             PluginManager.Instance.OnAdsRemoveHandler += AdsRemoveHandler;
         }
 
-        if (showInterstitial && !UnlockManager.Instance.IsNoAdsUnlocked())
+        if (showInterstitial)
         {
             PluginManager.Instance.ShowInterstitial();
         }

@@ -42,16 +42,8 @@ public class PluginManager : MonoBehaviour
     public event Action OnAdsShowHandler;
     public event Action OnAdsRemoveHandler;
 
-    /// <summary>
-    /// Shows the banner; never after the no-ads (or full version) purchase.
-    /// </summary>
     public void ShowBanner()
     {
-        if (UnlockManager.Instance.IsNoAdsUnlocked())
-        {
-            HideBanner();
-            return;
-        }
         adsPlugin.ShowBanner();
     }
 
@@ -60,16 +52,8 @@ public class PluginManager : MonoBehaviour
         adsPlugin.HideBanner();
     }
 
-    /// <summary>
-    /// Shows an interstitial; never after the no-ads (or full version) purchase.
-    /// </summary>
     public void ShowInterstitial()
     {
-        if (UnlockManager.Instance.IsNoAdsUnlocked())
-        {
-            return;
-        }
-
         RaiseAdsShow();
         adsPlugin.ShowInterstitial(RaiseAdsRemove);
     }
