@@ -17,27 +17,12 @@ public class GameSceneManager : MonoBehaviour
     public GameObject _blockView;
 
     /// <summary>
-    /// Optional background music of the scene, started by EnterModule.
-    /// </summary>
-    public AudioClip _bgMusic;
-
-    /// <summary>
     /// Optional sound played by PlayOnEnterEffectByDelay.
     /// </summary>
     public AudioClip _enterEffect;
 
-    private static string _currentScreenName;
-
     private bool _isBlockShown = false;
     private bool _hasAdsHandler = false;
-
-    /// <summary>
-    /// The screen name last passed to EnterModule.
-    /// </summary>
-    public static string CurrentScreenName
-    {
-        get { return _currentScreenName; }
-    }
 
     /// <summary>
     /// True while the block view is shown or a loading screen is on its way; the click handlers
@@ -99,18 +84,12 @@ public class GameSceneManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Every scene calls this on entry: records the screen name, starts the scene's background
-    /// music, listens to the ads' coming and going and, when asked, shows an interstitial.
+    /// Every scene calls this on entry: logs the screen name, listens to the full-screen ads'
+    /// coming and going and, when asked, shows an interstitial.
     /// </summary>
     protected void EnterModule(string screenName, bool showInterstitial)
     {
-        _currentScreenName = screenName;
         Debug.Log("EnterModule: " + screenName);
-
-        if (null != _bgMusic)
-        {
-            AudioManager.Instance.PlayBgMusic(_bgMusic, true);
-        }
 
         if (!_hasAdsHandler)
         {
@@ -126,8 +105,8 @@ public class GameSceneManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The banner came: a scene with something to move out of its way overrides this. Handlers of
-    /// a scene already left take themselves off.
+    /// A full-screen ad came up: a scene that must hold something meanwhile overrides this.
+    /// Handlers of a scene already left take themselves off.
     /// </summary>
     protected virtual void AdsShowHandler()
     {
@@ -138,7 +117,7 @@ public class GameSceneManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The banner went: the room kept for it is free again.
+    /// The full-screen ad has gone.
     /// </summary>
     protected virtual void AdsRemoveHandler()
     {

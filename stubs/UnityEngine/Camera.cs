@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         [SerializeField] private float m_OrthographicSize = 5f;
 
-        public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
         public float aspect => (float)pixelWidth / pixelHeight;

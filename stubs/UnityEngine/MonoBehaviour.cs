@@ -22,6 +22,5 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutine(routine);
 
-        public void StopAllCoroutines() => EngineLoop.StopCoroutinesOf(this);
     }
 }

@@ -8,6 +8,5 @@ namespace UnityEngine
 
         public static float time => (float)_time;
         public static float deltaTime => EngineLoop.FrameTime;
-        public static int frameCount => _frameCount;
     }
 }

@@ -9,7 +9,6 @@ namespace UnityEngine.Events
     {
         internal readonly List<Delegate> _calls = new List<Delegate>();
 
-        public void RemoveAllListeners() => _calls.Clear();
 
         // A listener on a destroyed object is skipped, as in Unity.
         internal Delegate[] Calls()

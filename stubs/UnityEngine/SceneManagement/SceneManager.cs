@@ -19,7 +19,6 @@ namespace UnityEngine.SceneManagement
             else Switch(sceneName);
         }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) => new AsyncOperation(() => Switch(sceneName));
 
         public static Scene GetActiveScene() => new Scene(_active);
 
