@@ -184,8 +184,6 @@ public class FlowTests : GameTest
         return null;
     }
 
-    private static AudioClip Clip(string name, float seconds) => AudioClip.Create(name, (int)(seconds * 1000), 1, 1000, false);
-
     private static MissionProgressController Bar(int total)
     {
         MissionProgressController bar = Make<MissionProgressController>();
@@ -220,11 +218,11 @@ public class FlowTests : GameTest
         OpeningStoryStoryController story = manager._storyController = Make<OpeningStoryStoryController>("Story");
         story.gameObject.AddComponent<Canvas>();
         story._comicView = Rect("ComicView", story);
-        story._effectCheer = Clip("cheer", 1f);
-        story._effectApplause = Clip("applause", 1f);
-        story._vo1 = Clip("vo1", 3f);
-        story._vo2 = Clip("vo2", 3f);
-        story._vo3 = Clip("vo3", 3f);
+        story._effectCheer = Clip(1f, "cheer");
+        story._effectApplause = Clip(1f, "applause");
+        story._vo1 = Clip(3f, "vo1");
+        story._vo2 = Clip(3f, "vo2");
+        story._vo3 = Clip(3f, "vo3");
         story._talk1 = Rect("Talk1", story);
         story._talk2 = Rect("Talk2", story);
         story._talk3 = Rect("Talk3", story);

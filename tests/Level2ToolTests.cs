@@ -314,15 +314,6 @@ public class Level2ToolTests : GameTest
     }
 
     // Drag the tool onto a target collider (none: onto nothing) and release it there.
-    private static void Drop(CollisionTriggerTool tool, Collider2D target)
-    {
-        UGUIDrag drag = tool.GetComponent<UGUIDrag>();
-        drag.OnBeginDrag(Touch(0, 0));
-        if (target != null) tool.gameObject.SendMessage("OnTriggerEnter2D", target);
-        drag.OnDrag(Touch(5, 5));
-        drag.OnEndDrag(Touch(5, 5));
-    }
-
     // One drag of the tool over a spot: enter, strokes half a second apart, release, leave.
     private static void Rub(CollisionTriggerTool tool, SpriteRenderer spot, int strokes)
     {
@@ -370,12 +361,5 @@ public class Level2ToolTests : GameTest
         BoxCollider2D c = Make<BoxCollider2D>(tag);
         c.gameObject.tag = tag;
         return c;
-    }
-
-    private static int[] Count(UnityEvent e)
-    {
-        int[] n = new int[1];
-        e.AddListener(() => n[0]++);
-        return n;
     }
 }

@@ -249,14 +249,6 @@ public class LevelFlowTestsA : GameTest
         return model;
     }
 
-    private static RectTransform Talk(string name, Component parent)
-    {
-        RectTransform talk = Rect(name, parent);
-        Make<Text>("Text", talk);
-        Make<Image>("Tap", talk).enabled = false;
-        return talk;
-    }
-
     private static T Canvas<T>(GameSceneManager m) where T : BaseUICanvas
     {
         T c = Make<T>("Canvas", m);

@@ -164,8 +164,6 @@ public class LevelFlowTestsB : GameTest
     private static bool Playing(AudioClip clip) =>
         AudioManager.Instance.GetComponentsInChildren<AudioSource>().Any(a => a.clip == clip && a.isPlaying);
 
-    private static AudioClip Clip(float seconds) => AudioClip.Create("clip", (int)(seconds * 1000), 1, 1000, false);
-
     private static SceneLevel5Manager Level5(SceneLevel5Manager.START_STEP step)
     {
         SceneLevel5Manager m = Make<SceneLevel5Manager>();
@@ -260,15 +258,6 @@ public class LevelFlowTestsB : GameTest
         h.OnTriggerPauseCallback.AddListener(s.OnTriggerPause);
         h.OnEventVOFinishCallback.AddListener(s.OnHideDialogue);
         return m;
-    }
-
-    // A speech bubble with its "Text" and "Tap" children.
-    private static RectTransform Talk(string name, Component parent)
-    {
-        RectTransform talk = Rect(name, parent);
-        Make<Text>("Text", talk);
-        Make<Image>("Tap", talk).enabled = false;
-        return talk;
     }
 
     private static SceneLevel7Manager Level7()

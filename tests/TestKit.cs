@@ -3,6 +3,8 @@ using System;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Events;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -71,6 +73,35 @@ public abstract class GameTest
     protected static PointerEventData Touch(float x, float y) => new PointerEventData(null) { position = new Vector2(x, y) };
 
     protected static void NoErrors() => Assert.Empty(Debug.Errors);
+
+    // A silent clip of the given length.
+    protected static AudioClip Clip(float seconds, string name = "clip") => AudioClip.Create(name, (int)(seconds * 1000), 1, 1000, false);
+
+    // One drag of a tool onto a target collider (null: onto nothing), then the release.
+    protected static void Drop(CollisionTriggerTool tool, Collider2D target)
+    {
+        tool._drag.OnBeginDrag(Touch(0, 0));
+        if (target != null) tool.SendMessage("OnTriggerEnter2D", target);
+        tool._drag.OnDrag(Touch(5, 5));
+        tool._drag.OnEndDrag(Touch(5, 5));
+    }
+
+    // Counts an event's calls.
+    protected static int[] Count(UnityEvent e)
+    {
+        int[] n = new int[1];
+        e.AddListener(() => n[0]++);
+        return n;
+    }
+
+    // A speech bubble with its "Text" and "Tap" children.
+    protected static RectTransform Talk(string name, Component parent)
+    {
+        RectTransform talk = Rect(name, parent);
+        Make<Text>("Text", talk);
+        Make<Image>("Tap", talk).enabled = false;
+        return talk;
+    }
 
     private static FieldInfo Field(Type type, string name)
     {

@@ -389,14 +389,6 @@ public class ToolTests : GameTest
     }
 
     // Drag the tool onto a target collider (none: onto nothing) and release it there.
-    private static void Drop(CollisionTriggerTool tool, Collider2D target)
-    {
-        tool._drag.OnBeginDrag(Touch(0, 0));
-        if (target != null) tool.SendMessage("OnTriggerEnter2D", target);
-        tool._drag.OnDrag(Touch(5, 5));
-        tool._drag.OnEndDrag(Touch(5, 5));
-    }
-
     // One drag of a tool through world points (x, 0), a frame apart.
     private static void Paint(ScribbleTool tool, params float[] xs)
     {
@@ -412,12 +404,5 @@ public class ToolTests : GameTest
         foreach (Vector3 p in points) { Input.SetMouse(true, p); Step(); }
         Input.SetMouse(false, points[points.Length - 1]);
         Step();
-    }
-
-    private static int[] Count(UnityEvent e)
-    {
-        int[] n = new int[1];
-        e.AddListener(() => n[0]++);
-        return n;
     }
 }
