@@ -368,14 +368,8 @@ public class LevelFlowTestsA : GameTest
         s._arrayMailBoxDoor = new[] { Make<Image>("Door1", s._viewIntro), Make<Image>("Door2", s._viewIntro) };
         s._talkBg = Talk("Talk", s);
         s._modelIntro = Talker(s, s, ("leve4_1~5", "lv4_1 lv4_5"));
-        MusicPlayer p = m._musicPlayer = Make<MusicPlayer>("Piano", m);
-        p._musicParser = Make<MusicJsonParser>("Parser", p);
-        p._musicParser._jsonPath = "Music/MusicNotes.json";
-        p._tileContainer = Rect("Tiles", p);
-        p._tilePrefab = Make<DropHandler>("Tile", p);
-        p._tilePrefab.gameObject.AddComponent<Image>();
-        p._tilePrefab.gameObject.SetActive(false);
-        p.OnMusicDone.AddListener(m.OnAllMissionDone);
+        m._musicPlayer = Piano(m);
+        m._musicPlayer.OnMusicDone.AddListener(m.OnAllMissionDone);
         return m;
     }
 }

@@ -266,14 +266,8 @@ public class LevelFlowTestsB : GameTest
         LevelParts(m);
         m._canvasController = Make<Level7CanvasController>("Canvas", m);
         m._canvasController.gameObject.AddComponent<Canvas>();
-        MusicPlayer p = m._musicPlayer = Make<MusicPlayer>("Piano", m);
-        p._musicParser = Make<MusicJsonParser>("Parser", p);
-        p._musicParser._jsonPath = "Music/MusicNotes.json";
-        p._tileContainer = Rect("Tiles", p);
-        p._tilePrefab = Make<DropHandler>("Tile", p);
-        p._tilePrefab.gameObject.AddComponent<Image>();
-        p._tilePrefab.gameObject.SetActive(false);
-        p.OnMusicDone.AddListener(m.OnAllMissionDone);
+        m._musicPlayer = Piano(m);
+        m._musicPlayer.OnMusicDone.AddListener(m.OnAllMissionDone);
         return m;
     }
 }

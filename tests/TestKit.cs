@@ -103,6 +103,19 @@ public abstract class GameTest
         return talk;
     }
 
+    // The piano of levels 4 and 7: the repo's note chart, a tile container and an inactive tile prefab.
+    protected static MusicPlayer Piano(Component parent)
+    {
+        MusicPlayer p = Make<MusicPlayer>("Piano", parent);
+        p._musicParser = Make<MusicJsonParser>("Parser", p);
+        p._musicParser._jsonPath = "Music/MusicNotes.json";
+        p._tileContainer = Rect("Tiles", p);
+        p._tilePrefab = Make<DropHandler>("Tile", p);
+        p._tilePrefab.gameObject.AddComponent<Image>();
+        p._tilePrefab.gameObject.SetActive(false);
+        return p;
+    }
+
     private static FieldInfo Field(Type type, string name)
     {
         for (Type t = type; t != null; t = t.BaseType)
