@@ -399,28 +399,4 @@ public class PurchaseTests : GameTest
 
     private static string Locked(SidebarItemSetting bar) =>
         string.Join(",", Enumerable.Range(1, 4).Where(i => Item(bar, i).transform.Find("ItemLock") != null));
-
-    private static RewardCanvasController Reward()
-    {
-        GameObject root = Rect("Reward").gameObject;
-        root.SetActive(false);
-        root.AddComponent<Canvas>();
-        RewardCanvasController reward = root.AddComponent<RewardCanvasController>();
-        reward._popup = Rect("Popup", reward);
-        reward._box = Rect("Box", reward._popup);
-        for (int i = 0; i < 3; i++)
-        {
-            BaseButton box = Make<BaseButton>("Box" + i, reward._box);
-            Make<Image>("Close", box);
-            Make<Image>("Open", box);
-        }
-        reward._titleChoose = Rect("TitleChoose", reward._popup);
-        reward._titleNew = Rect("TitleNew", reward._popup);
-        reward._tapArea = Rect("TapArea", reward);
-        reward._levelParticle = Make<ParticleSystem>("LevelParticle", reward);
-        reward._openBoxParticle = Make<ParticleSystem>("OpenBoxParticle", reward);
-        reward._rewardItemPrefab = Prefab<Image>("RewardItem").gameObject;
-        reward.gameObject.SetActive(true);
-        return reward;
-    }
 }

@@ -93,32 +93,4 @@ public class RewardTests : GameTest
         Assert.True(go == null);
         NoErrors();
     }
-
-    // The reward canvas as in the level scenes: popup, three boxes (Close/Open images), titles, tap area.
-    private static RewardCanvasController Reward()
-    {
-        GameObject root = new GameObject("Reward");
-        root.SetActive(false);
-        root.AddComponent<RectTransform>();
-        root.AddComponent<Canvas>();
-        RewardCanvasController reward = root.AddComponent<RewardCanvasController>();
-        reward._popup = Rect("Popup", reward);
-        reward._box = Rect("Box", reward._popup);
-        for (int i = 0; i < 3; i++)
-        {
-            BaseButton button = Make<BaseButton>("Box" + i, reward._box);
-            int index = i;
-            button.OnClick.AddListener(() => reward.OnClickBox(index));
-            Make<Image>("Close", button);
-            Make<Image>("Open", button).enabled = false;
-        }
-        reward._titleChoose = Rect("TitleChoose", reward._popup);
-        reward._titleNew = Rect("TitleNew", reward._popup);
-        reward._tapArea = Rect("TapArea", reward);
-        reward._levelParticle = Make<ParticleSystem>("LevelParticle", reward);
-        reward._openBoxParticle = Make<ParticleSystem>("OpenParticle", reward);
-        reward._rewardItemPrefab = Prefab<Image>("RewardItem").gameObject;
-        root.SetActive(true);
-        return reward;
-    }
 }
