@@ -237,11 +237,11 @@ public class RewardCanvasController : MonoBehaviour
             int index1 = UnityEngine.Random.Range(0, _arrayRewardItemPath.Length);
             string url = _arrayRewardItemPath[index1];
 
-            // Index 12 gives "Design_Paint_Decoration_SidebarItem_2"; index 3 gives
-            // "Design_Lip_Decoration_SidebarItem_3".
+            // Index 12 gives "Design_Paint_Decoration_SidebarItem_3"; index 3 gives
+            // "Design_Lip_Decoration_SidebarItem_4".
             string lockKey = string.Format("{0}_SidebarItem_{1}",
                                 index1 < 10 ? "Design_Lip_Decoration" : "Design_Paint_Decoration",
-                                index1 < 10 ? index1 : index1 - 10);
+                                index1 < 10 ? index1 + 1 : index1 - 9);
 
             ResManager.Instance.LoadAsset(new ResManager.Asset(url, ResManager.AssetType.Sprite, ResManager.AssetPath.StreamingAssets, false), (ResManager.Asset obj) =>
             {

@@ -286,16 +286,26 @@ public class PurchaseTests : GameTest
         NoErrors();
     }
 
-    [Fact] // J13 (unlock only): opening a reward box unlocks exactly one decoration key as the sidebars name them; no purchase.
+    [Fact] // J13 (unlock only): opening a reward box unlocks the one sidebar key of the picture it shows; no purchase.
     public void RewardBoxUnlocksOneDecoration()
     {
         RewardCanvasController reward = Reward();
         Run(6f);
         reward.OnClickBox(1);
         Run(3f);
-        IEnumerable<string> keys = Enumerable.Range(0, 10).Select(i => "Design_Lip_Decoration_SidebarItem_" + i)
-            .Concat(Enumerable.Range(0, 8).Select(i => "Design_Paint_Decoration_SidebarItem_" + i));
-        Assert.Single(keys, k => UnlockManager.Instance.IsDecorationsUnlockedByVideo(k));
+        // The picture shown is the kept sprite of one reward path; its file number names its sidebar item.
+        Sprite shown = reward._box.Find("RewardItem(Clone)").GetComponent<Image>().sprite;
+        string path = Get<string[]>(reward, "_arrayRewardItemPath").Single(p =>
+        {
+            Sprite kept = null;
+            ResManager.Instance.LoadAsset(new ResManager.Asset(p, ResManager.AssetType.Sprite, ResManager.AssetPath.StreamingAssets, false), a => kept = a.sprite);
+            return kept == shown;
+        });
+        string set = path.StartsWith("Level1") ? "Design_Lip_Decoration" : "Design_Paint_Decoration";
+        IEnumerable<string> keys = new[] { "Design_Lip_Decoration", "Design_Paint_Decoration" }
+            .SelectMany(s => Enumerable.Range(0, 11).Select(i => s + "_SidebarItem_" + i));
+        Assert.Equal(set + "_SidebarItem_" + System.IO.Path.GetFileNameWithoutExtension(path),
+            Assert.Single(keys, k => UnlockManager.Instance.IsDecorationsUnlockedByVideo(k)));
         Assert.False(UnlockManager.Instance.IsPurchased(DECORATIONS));
         NoErrors();
     }
