@@ -55,16 +55,16 @@ public class Level1DesignCanvasController : BaseDesignPanel
 
     public void ShowPatternBar()
     {
-        this._isSelectedColorTool = false;
         this.StopColorTool();
+        this._isSelectedColorTool = false;
 
         SetShowBar(true, _itemContainerPattern);
     }
 
     public void ShowDecorationBar()
     {
-        this._isSelectedColorTool = false;
         this.StopColorTool();
+        this._isSelectedColorTool = false;
 
         SetShowBar(true, _itemContainerDecoration);
     }

@@ -87,8 +87,7 @@ public class Level1StoryController : MonoBehaviour
 		{
 			_talk.Find("Text 1").GetComponent<Text>().enabled = true;
 			_currentVOID = null;
-			// The voice line is played as music so SkipComic can stop it by GUID. The third line
-			// goes through PlaySoundEffect, so skipping cannot cut it off.
+			// Each voice line is played as music so SkipComic can stop it by GUID.
 			_currentVOID = AudioManager.Instance.PlayMusic(_talk1, AudioManager.Instance.Volume, false, false);
 			_btnSkip.gameObject.SetActive(true);
 			_btnSkip.localScale = Vector3.one;
@@ -113,7 +112,7 @@ public class Level1StoryController : MonoBehaviour
 		{
 			_talk.Find("Text 2").GetComponent<Text>().enabled = false;
 			_talk.Find("Text 3").GetComponent<Text>().enabled = true;
-			AudioManager.Instance.PlaySoundEffect(_talk3, 1f, 0f);
+			_currentVOID = AudioManager.Instance.PlayMusic(_talk3, AudioManager.Instance.Volume, false, false);
 		});
 		sequence.Append(_talk.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBack));
 		sequence.AppendInterval(2.5f);
@@ -126,6 +125,9 @@ public class Level1StoryController : MonoBehaviour
 	/// </summary>
 	public void SkipComic()
 	{
+		// A second tap during the fade finds the comic already skipped.
+		if (_comicSeq == null)
+			return;
 		if (!string.IsNullOrEmpty(_currentVOID))
 		{
 			AudioManager.Instance.StopMusicByGUID(_currentVOID);

@@ -56,12 +56,14 @@ public class Level2PaintColorCanvasController : BaseDesignPanel
 
     public void ShowPatternBar()
     {
+        StopColorTool();
         _isSelectedColorTool = false;
         SetShowBar(true, _itemContainerPattern);
     }
 
     public void ShowDecorationBar()
     {
+        StopColorTool();
         _isSelectedColorTool = false;
         SetShowBar(true, _itemContainerDecoration);
     }

@@ -252,7 +252,7 @@ public class Level2StoryController : MonoBehaviour
         else if (eventName == "lv2_9")
         {
             ShowTapTip(_endingTalk1, false);
-            _endingTalk1.DOScale(Vector3.zero, 0.5f).SetEase(Ease.OutBack);
+            _endingTalk1.DOScale(Vector3.zero, 0.5f).SetEase(Ease.InBack);
         }
         else if (eventName == "lv2_10")
         {

@@ -92,7 +92,7 @@ public class Level4StoryController : MonoBehaviour
         });
         // Runs the frames backwards to close the door, re-enabling i-1 as i is hidden, so frame 0
         // stays visible at the end.
-        for (int i = _arrayMailBoxDoor.Length - 1; i >= 0; i--)
+        for (int i = _arrayMailBoxDoor.Length - 1; i > 0; i--)
         {
             int index = i;
             mySequence.AppendCallback(() =>

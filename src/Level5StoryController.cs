@@ -99,7 +99,7 @@ public class Level5StoryController : MonoBehaviour
     public void SkipCalendar()
     {
         // Stops any tween still running on the calendar before its view is destroyed.
-        _calendarAnim.DOKill();
+        _calendarAnim.GetComponent<RectTransform>().DOKill();
         DestroyImmediate(_viewCalendar.gameObject, true);
         _block.enabled = false;
         if(_calendarCallback != null)
@@ -153,7 +153,7 @@ public class Level5StoryController : MonoBehaviour
         {
 			// The vibrate sound loops; its ID is kept so a tap on the phone can stop it.
 			_phoneVibrateEffectID = AudioManager.Instance.PlayMusic(_phoneVibrate, 1f, true, false);
-            // Loops forever; the phone is later moved by a separate tween rather than stopped.
+            // Loops until the phone is tapped.
             _phone.DOShakePosition(3, 2, 10, 90).SetLoops(-1);
         });
         mySequence.AppendCallback(()=>
@@ -178,6 +178,7 @@ public class Level5StoryController : MonoBehaviour
 			_phoneVibrateEffectID = null;
 		}
         _phone.GetComponent<Image>().raycastTarget = false;
+        _phone.DOKill();
         Sequence mySequence = DOTween.Sequence();
         mySequence.AppendCallback(()=>
         {

@@ -126,9 +126,10 @@ public class Level6FlowerController : BaseDesignPanel
             Image item = _arrayItem[index];
             whole.enabled = true;
             // The drag target is destroyed as well as the item, because it can be a separate
-            // object from the Image.
+            // object from the Image; when it is the Image itself, the item is gone already.
             DestroyImmediate(tool.GetComponent<UGUIDrag>()._dragTarget.gameObject, true);
-            DestroyImmediate(item.gameObject, true);
+            if (null != item)
+                DestroyImmediate(item.gameObject, true);
             index += 1;
             _step += 1;
 

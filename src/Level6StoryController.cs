@@ -144,6 +144,8 @@ public class Level6StoryController : MonoBehaviour
             _comicSeq = null;
         }
 
+        // The block was lifted for the skip button; it comes back to cover the screen for the fade.
+        _block.enabled = true;
         var seq = DOTween.Sequence();
         seq.AppendCallback(() =>
         {

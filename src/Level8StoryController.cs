@@ -179,6 +179,8 @@ public class Level8StoryController : MonoBehaviour
         seq.AppendInterval(5f);
         seq.Append(_nextText.GetComponent<RectTransform>().DOScale(0f, 0.4f).SetEase(Ease.InBack));
         seq.AppendInterval(0.1f);
+        // Covers the screen again so the Next view is swapped for Black unseen.
+        seq.Append(_bgChange.DOFade(1f, 0.5f));
         seq.AppendCallback(() =>
         {
             DestroyImmediate(_viewNext.gameObject, true);

@@ -80,6 +80,9 @@ public class MissionProgressController : MonoBehaviour
         }
         this._listDoneObj.Add(_markObjName);
 
+        // Completes any running fill tween first, at the count it was started for, so rapid
+        // completions each get their effect and milestone; the last call's target wins.
+        this._progress.DOKill(true);
         this._currentMissionDone++;
        
 
@@ -92,9 +95,6 @@ public class MissionProgressController : MonoBehaviour
             return;
         }
 
-        // Kills any running fill tween so that rapid completions don't fight over fillAmount; the
-        // last call's target wins.
-        this._progress.DOKill();
         // Example: 3 of 4 done tweens the fill to 0.75 over half a second; effect, milestone and
         // finish all wait for it to complete.
         this._progress.DOFillAmount(_targetFillAmount, 0.5F).OnComplete(() =>

@@ -138,7 +138,7 @@ public class OpeningStoryStoryController : MonoBehaviour {
 		// play vo 3
 		mySequence.AppendCallback(()=>{
 			// Play vo3
-			AudioManager.Instance.PlaySoundEffect(_vo3, 1f, 0f);
+			_currentVOID = AudioManager.Instance.PlayMusic(_vo3, AudioManager.Instance.Volume, false, false);
 			
 			ShowText(_talk3);
 		});

@@ -67,7 +67,10 @@ public class SceneResPreloadHandler : MonoBehaviour {
 	}
 
 	private void DoArraySpineImage(CallbackType.CallbackB isPreloadedCallback = null) {
+		// One backup slot a page, so each original goes back onto its own material.
 		_arraySpineBackupMainTexture.Clear ();
+		_arraySpineBackupMainTexture.AddRange (new Texture[_arrayAsset.Length]);
+		_spineLoadIndex = 0;
 		_totalSpineLoadIndex = _arrayAsset.Length;
 		for (int a = 0; a < _arrayAsset.Length; a++) {
 			// Copied per iteration because the lambda would otherwise capture the shared loop
@@ -80,13 +83,13 @@ public class SceneResPreloadHandler : MonoBehaviour {
 					if (null != obj.texture) {
 						obj.cached = true;
 						UpdateArraySpineTexture (index, obj.texture, false);
-						_arraySpineBackupMainTexture.Add (_spineBackupMainTexture);
+						_arraySpineBackupMainTexture [index] = _spineBackupMainTexture;
 						_spineBackupMainTexture = null;
-						// Only loads that produced a texture are counted, so the callback fires
-						// once every asset has delivered one.
-						_spineLoadIndex += 1;
 					}
 				}
+				// Every finished load is counted, found or not, so the callback fires once all
+				// assets are done.
+				_spineLoadIndex += 1;
 
 				if ((isPreloadedCallback != null) && _totalSpineLoadIndex == _spineLoadIndex) {
 					isPreloadedCallback (isSuccess);
@@ -149,6 +152,10 @@ public class SceneResPreloadHandler : MonoBehaviour {
 	}
 
 	public void RemoveCachedRes() {
+		if (null != _arrayAsset) {
+			foreach (ResManager.Asset asset in _arrayAsset)
+				ResManager.Instance.DisposeAsset (asset);
+		}
 		if(null == _asset) {
 			return;
 		}

@@ -255,7 +255,6 @@ public class SidebarItemSetting : MonoBehaviour {
 				resPath = string.Format (iconFormat, index);
 			}
 
-			loadedItemCount += 1;
 			ResManager.Instance.LoadSpriteFromPrefab (resPath, iconImage, (bool isDone) => {
 				Vector2 originSize = iconImage.rectTransform.sizeDelta;
 				checkerRT.sizeDelta = originSize;
@@ -274,15 +273,15 @@ public class SidebarItemSetting : MonoBehaviour {
 
 				iconRT.localPosition += itemPosOffset;
 				checkerRT.localPosition += itemPosOffset;
-			});
 
-			// This counts loads requested, not finished, so it is true at the last iteration.
-			// containerSize holds only the loads that have called back by then.
-			if (loadedItemCount == count) {
-				containerRT.sizeDelta = containerSize;
-				if (null != callback)
-					callback.Invoke ();
-			}
+				// Counts finished loads, so the size and the callback wait for the last icon.
+				loadedItemCount += 1;
+				if (loadedItemCount == count) {
+					containerRT.sizeDelta = containerSize;
+					if (null != callback)
+						callback.Invoke ();
+				}
+			});
 		}
 	}
 }

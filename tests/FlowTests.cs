@@ -77,7 +77,9 @@ public class FlowTests : GameTest
         Run(15f); // the last panel never ends by itself
         Assert.Equal(-1536f, story._comicView.anchoredPosition.x);
         Assert.Equal("SceneOpeningStory", SceneManager.GetActiveScene().name);
+        AudioSource vo3 = Source(story._vo3);
         story.DoNextComic();
+        Assert.False(vo3.isPlaying);
         Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "SceneMap", 2f));
         Assert.Equal(3, story._particleBtnSkip.PlayCount);
         NoErrors();
@@ -102,10 +104,10 @@ public class FlowTests : GameTest
         Assert.Equal(1, a.childCount);
         Assert.Equal(0, other.childCount);
         bar.MissionDone(other.gameObject);
-        Run(0.6f);
-        Assert.Equal(new[] { 2 }, milestones);
-        bar.MissionDone(Rect("TaskC").gameObject);
+        Run(0.2f);
+        bar.MissionDone(Rect("TaskC").gameObject);   // before the last fill is over: its milestone still counts
         Run(1.5f);
+        Assert.Equal(new[] { 2 }, milestones);
         Assert.Equal(0, allDone);
         Run(1f);
         Assert.Equal(1, allDone);
@@ -222,7 +224,7 @@ public class FlowTests : GameTest
         story._effectApplause = Clip(1f, "applause");
         story._vo1 = Clip(3f, "vo1");
         story._vo2 = Clip(3f, "vo2");
-        story._vo3 = Clip(3f, "vo3");
+        story._vo3 = Clip(20f, "vo3");
         story._talk1 = Rect("Talk1", story);
         story._talk2 = Rect("Talk2", story);
         story._talk3 = Rect("Talk3", story);

@@ -48,14 +48,18 @@ public class LevelFlowTestsA : GameTest
         NoErrors();
     }
 
-    [Fact] // L1-2: the comic never ends by itself; the level waits on the skip button.
+    [Fact] // L1-2: the comic never ends by itself; the level waits on the skip button, which stops the voice.
     public void Level1ComicWaitsForSkip()
     {
         SceneLevel1Manager m = Level1();
+        Level1StoryController s = m._storyController;
+        s._talk3 = Clip(20f);
         Run(30f);
-        Assert.True(m._storyController._comic != null);
+        Assert.True(s._comic != null);
         Assert.Equal(-5f, m._viewController._model.localPosition.x);
         Assert.False(m._canvasController._clothTool.activeSelf);
+        s.SkipComic();   // skipped during the third line, whose voice stops too
+        Assert.DoesNotContain(AudioManager.Instance.GetComponentsInChildren<AudioSource>(), a => a.clip == s._talk3 && a.isPlaying);
         NoErrors();
     }
 

@@ -44,7 +44,9 @@ public class LevelFlowTestsB : GameTest
         Assert.False(s._phone.GetComponent<Image>().raycastTarget);
         Assert.False(Playing(s._phoneVibrate));
         Assert.Null(GameObject.Find("Reward(Clone)"));
-        Run(4f);
+        Run(1f);
+        Assert.Equal(610f, s._phone.anchoredPosition.x);   // the tapped phone stops shaking and leaves
+        Run(3f);
         Assert.NotNull(GameObject.Find("Reward(Clone)"));
         NoErrors();
     }

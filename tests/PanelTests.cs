@@ -147,21 +147,22 @@ public class PanelTests : GameTest
         NoErrors();
     }
 
-    [Theory] // J20: the array form reports once every page delivered a texture, and restores every page on destroy.
-    [InlineData(2, 1)]
-    [InlineData(99, 0)]
-    public void PreloadArrayOfSpinePages(int secondPage, int reportCount)
+    [Theory] // J20: the array form reports once every page has loaded, found or not, and restores every page on destroy.
+    [InlineData(1, 2)]
+    [InlineData(1, 99)]
+    [InlineData(99, 2)]
+    public void PreloadArrayOfSpinePages(int firstPage, int secondPage)
     {
         Texture page0 = new Texture2D(1, 1), page1 = new Texture2D(1, 1);
         SkeletonDataAsset data = Skeleton(page0, page1);
         SkeletonGraphic spine = Make<SkeletonGraphic>();
         spine.skeletonDataAsset = data;
         SceneResPreloadHandler h = spine.gameObject.AddComponent<SceneResPreloadHandler>();
-        h._arrayAsset = new[] { 1, secondPage }.Select(i => new ResManager.Asset(string.Format(Deco, i), ResManager.AssetType.Texture2D)).ToArray();
+        h._arrayAsset = new[] { firstPage, secondPage }.Select(i => new ResManager.Asset(string.Format(Deco, i), ResManager.AssetType.Texture2D)).ToArray();
         int reports = 0;
         h.DoPreloadRes(ok => reports++);
-        Assert.Equal(reportCount, reports);
-        Assert.NotSame(page0, data.atlasAssets[0].materials[0].mainTexture);
+        Assert.Equal(1, reports);
+        Assert.Equal(firstPage == 99, page0 == data.atlasAssets[0].materials[0].mainTexture);
         Object.Destroy(spine.gameObject);
         Step();
         Assert.Same(page0, data.atlasAssets[0].materials[0].mainTexture);

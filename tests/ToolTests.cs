@@ -316,6 +316,7 @@ public class ToolTests : GameTest
                 f._arrayTargetPos[i].gameObject.AddComponent<BoxCollider2D>();
                 CollisionTriggerTool piece = Tool<CollisionTriggerTool>("Piece" + i, f);
                 f._arrayItem[i] = piece.gameObject.AddComponent<Image>();
+                if (i == 4) piece.GetComponent<UGUIDrag>()._dragTarget = piece.GetComponent<RectTransform>();   // the piece drags itself
                 piece.OnDrop.AddListener(fill[i]);
             }
         });

@@ -9,7 +9,8 @@ namespace UnityEngine
         internal bool _awake;       // Awake sent
         internal bool _enableSent;  // OnEnable sent and OnDisable not yet
 
-        public GameObject gameObject => _gameObject;
+        // As in Unity, a destroyed component's object can no longer be reached.
+        public GameObject gameObject => _destroyed ? throw new MissingReferenceException(GetType().Name) : _gameObject;
         public Transform transform => _gameObject?._transform;
 
         public string tag
@@ -25,5 +26,10 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
 
         public void SendMessage(string methodName, object value = null) => _gameObject.SendMessage(methodName, value);
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string type) : base("The object of type '" + type + "' has been destroyed but you are still trying to access it.") { }
     }
 }
