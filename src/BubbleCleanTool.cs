@@ -75,8 +75,9 @@ public class BubbleCleanTool : BaseTool
         {
             BubbleTool bubbleTool = _bubbleTools[i];
             int count = bubbleTool.DicBubbleCount;
-            // This reads _triggerPosition without the null fallback used for drawing below.
-            bubbleTool.RemoveBubble(_drag._triggerPosition.position , _cleanRadius);
+            // Falls back to _dragTarget when _triggerPosition is unset, as the drawing below does.
+            Transform center = (null != _drag._triggerPosition) ? _drag._triggerPosition : _drag._dragTarget;
+            bubbleTool.RemoveBubble(center.position , _cleanRadius);
             if(count > bubbleTool.DicBubbleCount)
             {
                 hasCleanBubble = true;

@@ -169,11 +169,14 @@ public class BubbleTool : BaseTool
             BaseTool._currentTool.ResetAnim();
 
             BubbleTool tool = (BaseTool._currentTool as BubbleTool);
-            tool._hand.DOKill();
-            tool._hand.DOFade(0f, 0.5f).OnComplete(() =>
+            if (null != tool._hand)
             {
-                tool._hand.gameObject.SetActive(false);
-            });
+                tool._hand.DOKill();
+                tool._hand.DOFade(0f, 0.5f).OnComplete(() =>
+                {
+                    tool._hand.gameObject.SetActive(false);
+                });
+            }
 
             BaseTool._currentTool = null;
             // Restores the default sprite only when a pickup sprite exists, matching the swap in
@@ -212,11 +215,14 @@ public class BubbleTool : BaseTool
                 RemoveBubbleAnim(_bubbleContainer.GetChild(i));
             }
 
-            _hand.DOKill();
-            _hand.DOFade(0f, 0.5f).OnComplete(() =>
+            if (null != _hand)
             {
-                _hand.gameObject.SetActive(false);
-            });
+                _hand.DOKill();
+                _hand.DOFade(0f, 0.5f).OnComplete(() =>
+                {
+                    _hand.gameObject.SetActive(false);
+                });
+            }
 
             if (null != BaseTool._currentTool && (BaseTool._currentTool is BubbleTool))
             {

@@ -90,6 +90,9 @@ public class ScribbleTool : BaseTool {
 
   Vector3 _mousePressPos;
 
+  // The running canvas fade, so a new reset stops it before starting another.
+  Coroutine _fadeOutCoroutine;
+
   protected bool _isStopFingerTouch;
 
   [Header ("Particle Effect")]
@@ -297,11 +300,13 @@ public class ScribbleTool : BaseTool {
 
     // Erase tools keep their canvas. The others fade out unless _isKeepStatus is set.
     if (!_isKeepStatus && _scribbleType != ScribbleType.Erase) {
-      StopCoroutine (FadeOutPaintCanvas ());
+      if (null != _fadeOutCoroutine) {
+        StopCoroutine (_fadeOutCoroutine);
+      }
 
       //因为这些painter是共享的，又创建新的task，所以如果还没结束上一个FadeOut时，会读取到新的painter，扔掉的效果是一样的；
 
-      StartCoroutine (FadeOutPaintCanvas ());
+      _fadeOutCoroutine = StartCoroutine (FadeOutPaintCanvas ());
     }
 
     //这里安全措施一下，关掉currentTool;
@@ -335,11 +340,11 @@ public class ScribbleTool : BaseTool {
   }
 
   /// <summary>
-  /// Ignored unless the type is Replace. Both painters are inited before they get the same source
-  /// texture.
+  /// Ignored unless the type is Replace or ReplaceErase. Both painters are inited before they get the
+  /// same source texture.
   /// </summary>
   public void SetReplaceTexture (Texture2D texture) {
-    if (_scribbleType != ScribbleType.Replace)
+    if (_scribbleType != ScribbleType.Replace && _scribbleType != ScribbleType.ReplaceErase)
       return;
     var mainPainter = _arrayPainter[0];
     var subPainter = _arrayPainter[1];
@@ -717,6 +722,11 @@ public class ScribbleTool : BaseTool {
       }
 
       MouseButtonMovingAction ();
+    }
+
+    // The finger hidden while pressed shows again on release.
+    if (Input.GetMouseButtonUp (0) && null != _finger && _isHideFingerInMove) {
+      _finger.enabled = true;
     }
 
     // Releasing without moving ends nothing. Painters don't get EndDraw, and _onToolEnd doesn't

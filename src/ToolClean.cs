@@ -79,7 +79,7 @@ public class ToolClean : MonoBehaviour {
 			// callback runs, _waterSeq has been assigned.
 			_waterSeq.Kill(false);
 		});
-		t_seq.Append(drag._dragTarget.DOScale (0.2f, 0.2f).From().SetEase(Ease.OutBack));
+		t_seq.Append(_toolMop.DOScale (0.2f, 0.2f).From().SetEase(Ease.OutBack));
 		t_seq.AppendInterval (0.2f);
 		t_seq.AppendCallback (()=>{
 			// Pulses 0.2 above the current scale, for example from 1.0 to 1.2, until
@@ -151,16 +151,17 @@ public class ToolClean : MonoBehaviour {
 	private void FadeInEffect (SpriteRenderer spriteRenderer) {
 		float t_fromAlpha = spriteRenderer.color.a;
 		if (1f == t_fromAlpha) {
+			// Opaque already: the touch changes nothing, so the collider goes straight back on.
+			spriteRenderer.GetComponent<BoxCollider2D>().enabled = true;
 			return;
 		}
 		float t_toAlpha = t_fromAlpha + 0.2f;
 		if (t_toAlpha > 0.5f) {
 			t_toAlpha = 1f;
 		}
+		// The collider comes back on at full opacity too, so the mop can wipe the window later.
 		spriteRenderer.DOFade (t_toAlpha, 0.4f).OnComplete (()=>{
-			if (1f > t_toAlpha) {
-				spriteRenderer.GetComponent<BoxCollider2D>().enabled = true;
-			}
+			spriteRenderer.GetComponent<BoxCollider2D>().enabled = true;
 		});
 	}
 
@@ -221,6 +222,8 @@ public class ToolClean : MonoBehaviour {
 			if (null == t_tip) {
 				continue;
 			}
+			// Back to its rest position first, so the next relative loop starts from there.
+			t_tip.DORewind();
 			t_tip.DOKill();
 			if (isShow)
 			{

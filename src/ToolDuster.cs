@@ -110,6 +110,8 @@ public class ToolDuster : MonoBehaviour {
 			if (null == t_tip) {
 				continue;
 			}
+			// Back to its rest position first, so the next relative loop starts from there.
+			t_tip.DORewind();
 			t_tip.DOKill();
 			if (isShow)
 			{

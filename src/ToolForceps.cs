@@ -111,7 +111,7 @@ public class ToolForceps : MonoBehaviour {
 		_messyDoneCount++;
 		GameObject obj = tool.CurrentCollider.gameObject;
 		// This turns off the collider of the object just hit, which is the plate, so it cannot
-		// trigger again during the drop animation.
+		// trigger again during the drop animation; it is back on once the drop is over.
 		obj.GetComponent<BoxCollider2D> ().enabled = false;
 		UGUIDrag uiDrag = tool.GetComponent<UGUIDrag> ();
 		// Dragging stays locked until the tool is back in place and OnPutToPlateDone has fired.
@@ -140,14 +140,14 @@ public class ToolForceps : MonoBehaviour {
 		mSequence.Append (_plate.DOLocalMoveX (-7.14f, 0.5f));
 		mSequence.AppendInterval (0.2f);
 		mSequence.AppendCallback(()=>{
+			obj.GetComponent<BoxCollider2D> ().enabled = true;
+			// Cleared before dragging is back on, so a new pickup right after keeps its hair.
+			_messyEyebrow = null;
 			uiDrag.IsCanDrag = true;
 			OnPutToPlateDone.Invoke();
 		});
 		mSequence.AppendInterval (0.2f);
 		mSequence.AppendCallback (()=>{
-			// Cleared last, after every callback above that uses _messyEyebrow, so a new pickup
-			// must wait for this step.
-			_messyEyebrow = null;
 			if(_messyDoneCount >= _totalMessy)
 			{
 				DestroyImmediate(_plate.gameObject, true);

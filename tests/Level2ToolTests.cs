@@ -12,6 +12,11 @@ public class Level2ToolTests : GameTest
         ToolDuster duster = Duster(tool, 2);
         int[] done = Count(duster.OnTriggerDone);
         SpriteRenderer[] spots = { Spot("DirtWall", tool), Spot("DirtWall", tool) };
+        duster.ShowTargetTip(tool);
+        Run(0.7f);
+        duster.HideTargetTip();
+        duster.ShowTargetTip(tool);     // the tip's loop starts again from its rest position
+        Assert.Equal(Vector3.zero, spots[0].transform.Find("Tip").localPosition);
 
         foreach (SpriteRenderer spot in spots) Rub(tool, spot, 4);
 
@@ -52,7 +57,7 @@ public class Level2ToolTests : GameTest
         Rect("TriggerPos", clean._toolMop);
         clean._toolMop.gameObject.SetActive(false);
         clean._tool = tool;
-        clean._totalDirt = 1;
+        clean._totalDirt = 2;
         clean._water = Spot("WaterWindow", tool);
         SpriteRenderer dirt = Spot("DirtWindow", tool);
         tool.OnTrigger.AddListener(clean.OnDirtTrigger);
@@ -68,9 +73,11 @@ public class Level2ToolTests : GameTest
         Assert.Same(clean._toolMop, tool.GetComponent<UGUIDrag>()._dragTarget);
         Assert.True(clean._toolMop.gameObject.activeSelf);
         Rub(tool, dirt, 4);
+        Rub(tool, clean._water, 4);     // the opaque window is wiped too
 
         Assert.Equal(1, done[0]);
         Assert.Equal(0f, dirt.color.a);
+        Assert.Equal(0f, clean._water.color.a);
         Assert.Null(dirt.GetComponent<BoxCollider2D>());
         NoErrors();
     }

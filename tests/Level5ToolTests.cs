@@ -163,7 +163,6 @@ public class Level5ToolTests : GameTest
         foam._bubbleContainer = bubbles;
         foam._checkerTargetPercentage = 0.5f;
         var mop = DragTool<BubbleCleanTool>(bench);
-        mop._drag._triggerPosition = mop.transform;
         mop._bubbleTools = new[] { foam };
         mop._cleanRadius = 50f;
         var painter = Make<RenderTexturePainter>();
@@ -204,6 +203,9 @@ public class Level5ToolTests : GameTest
         Assert.Equal(1, cleaned);
         Assert.Equal(0, bubbles.childCount);
         Assert.Equal(4, painter.Stamps.Count(s => s.isEraser));
+        foam._imageDefault = Make<Image>("FoamImage");
+        foam.ResetStatus();     // a tool without a hand resets too
+        Run(1f);
         NoErrors();
     }
 
@@ -312,8 +314,6 @@ public class Level5ToolTests : GameTest
         foreach (var hair in hairs) hair.gameObject.AddComponent<SpriteRenderer>();
         tool.OnTrigger.AddListener(forceps.OnTriggerArea);
         tool.OnToolEnd.AddListener(forceps.ReleaseHand);
-        // The scene turns the plate's collider back on once a drop is over.
-        forceps.OnPutToPlateDone.AddListener(() => plate.enabled = true);
         Step();
         return (tool, forceps, hairs, plate);
     }

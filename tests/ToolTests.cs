@@ -51,19 +51,23 @@ public class ToolTests : GameTest
         NoErrors();
     }
 
-    [Theory] // J23 painters: Erase erases and keeps its canvas on reset; Replace erases the main one, merges the temp into it.
+    [Theory] // J23 painters: Erase erases and keeps its canvas on reset; Replace(Erase) shows the last texture, erases the main one, merges the temp into it.
     [InlineData(ScribbleTool.ScribbleType.Scribble)]
     [InlineData(ScribbleTool.ScribbleType.Erase)]
     [InlineData(ScribbleTool.ScribbleType.Replace)]
+    [InlineData(ScribbleTool.ScribbleType.ReplaceErase)]
     public void PaintersEraseOrMergeByType(ScribbleTool.ScribbleType type)
     {
         ScribbleTool tool = Brush(ScribbleTool.ScribbleMode.DragTool);
         tool._scribbleType = type;
         tool._painterChecker = null;
+        tool._useLastTexture = true;
+        tool._lastTexture = new Texture2D(1, 1);
         RenderTexturePainter main = tool._arrayPainter[0], temp = tool._arrayPainter[1];
         Step();
         Paint(tool, 0, 1);
-        bool replace = type == ScribbleTool.ScribbleType.Replace, keep = type == ScribbleTool.ScribbleType.Erase;
+        bool replace = type >= ScribbleTool.ScribbleType.Replace, keep = type == ScribbleTool.ScribbleType.Erase;
+        Assert.Same(replace ? tool._lastTexture : null, main.SourceTexture);
         Assert.Equal(replace ? 4 : 2, main.Stamps.Count);
         Assert.Equal(type != ScribbleTool.ScribbleType.Scribble, main.Stamps[0].isEraser);
         Assert.Equal(replace ? 0 : 2, temp.Stamps.Count);

@@ -40,7 +40,7 @@ namespace DG.Tweening
             // Tweens made during this pass start on the next one.
             foreach (Tween t in Tweens.ToArray())
             {
-                if (!t._active) continue;
+                if (!t._active || t._paused) continue;
                 if (t.TargetGone) { t.Deactivate(); continue; }
                 try
                 {
@@ -66,6 +66,18 @@ namespace DG.Tweening
             {
                 Debug.LogException(e);
             }
+        }
+
+        internal static int RewindTarget(object target, bool includeDelay)
+        {
+            int count = 0;
+            foreach (Tween t in Tweens.ToArray())
+            {
+                if (!t._active || !ReferenceEquals(t._target, target)) continue;
+                t.Rewind(includeDelay);
+                count++;
+            }
+            return count;
         }
 
         internal static int KillTarget(object target, bool complete)

@@ -20,6 +20,7 @@ namespace DG.Tweening
         internal bool _active = true;
         internal bool _killing;
         internal bool _started, _complete;
+        internal bool _paused;             // rewound: kept at the start until killed
         internal float _elapsed;           // time past the delay, over all loops
         float _delayDone;
         int _cycle;
@@ -84,6 +85,15 @@ namespace DG.Tweening
                 TweenManager.Call(_onComplete);
             }
             else if (!done) _complete = false;
+        }
+
+        // Back to the start (values as before the first frame), paused there.
+        internal void Rewind(bool includeDelay)
+        {
+            if (!_active) return;
+            if (_started) Goto(0f, false);
+            if (includeDelay) _delayDone = 0f;
+            _paused = true;
         }
 
         internal void DoKill(bool complete)
