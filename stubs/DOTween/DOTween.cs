@@ -68,25 +68,14 @@ namespace DG.Tweening
             }
         }
 
-        internal static int RewindTarget(object target, bool includeDelay)
+        // Applies act to the running tweens whose target is this object; returns how many.
+        internal static int ForTarget(object target, Action<Tween> act)
         {
             int count = 0;
             foreach (Tween t in Tweens.ToArray())
             {
                 if (!t._active || !ReferenceEquals(t._target, target)) continue;
-                t.Rewind(includeDelay);
-                count++;
-            }
-            return count;
-        }
-
-        internal static int KillTarget(object target, bool complete)
-        {
-            int count = 0;
-            foreach (Tween t in Tweens.ToArray())
-            {
-                if (!t._active || !ReferenceEquals(t._target, target)) continue;
-                t.DoKill(complete);
+                act(t);
                 count++;
             }
             return count;

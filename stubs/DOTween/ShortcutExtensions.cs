@@ -7,10 +7,10 @@ namespace DG.Tweening
     public static class ShortcutExtensions
     {
         // Kills the running tweens whose target is this object; returns how many.
-        public static int DOKill(this Component target, bool complete = false) => TweenManager.KillTarget(target, complete);
+        public static int DOKill(this Component target, bool complete = false) => TweenManager.ForTarget(target, t => t.DoKill(complete));
 
         // Sends the running tweens whose target is this object back to their start and pauses them there.
-        public static int DORewind(this Component target, bool includeDelay = true) => TweenManager.RewindTarget(target, includeDelay);
+        public static int DORewind(this Component target) => TweenManager.ForTarget(target, t => t.Rewind());
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
             => To(target, () => target.localPosition, v => target.localPosition = v, endValue, duration);

@@ -88,11 +88,11 @@ namespace DG.Tweening
         }
 
         // Back to the start (values as before the first frame), paused there.
-        internal void Rewind(bool includeDelay)
+        internal void Rewind()
         {
             if (!_active) return;
             if (_started) Goto(0f, false);
-            if (includeDelay) _delayDone = 0f;
+            _delayDone = 0f;
             _paused = true;
         }
 
