@@ -37,11 +37,11 @@ public class BaseSpriteUpdateTool : MonoBehaviour {
 
 	public IEnumerator PlayChangeEffect() {
 		if (null != _changeEffectParent) {
-			ResourceRequest rr = Resources.LoadAsync<Particle2DSystem> ("Particle/selection_sparkle");
-			yield return rr;
+			ResourceRequest request = Resources.LoadAsync<Particle2DSystem> ("Particle/selection_sparkle");
+			yield return request;
 
-			if (rr.isDone) {
-				Particle2DSystem particle = Particle2DSystem.Instantiate (rr.asset as Particle2DSystem) as Particle2DSystem;
+			if (request.isDone) {
+				Particle2DSystem particle = Particle2DSystem.Instantiate (request.asset as Particle2DSystem);
 				if (particle) {
 					Vector3 scale = particle.transform.localScale;
 					// SetParent keeps world scale by default, so the prefab's own local scale is

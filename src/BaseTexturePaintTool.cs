@@ -22,21 +22,21 @@ public class BaseTexturePaintTool : MonoBehaviour
 
     [SerializeField]
     protected UnityEvent _onTriggerChange = new UnityEvent();
-    public UnityEvent OnTriggerChange { get { return this._onTriggerChange; } }
+    public UnityEvent OnTriggerChange { get { return _onTriggerChange; } }
 
     [SerializeField]
     protected UnityEvent _onPaintComplete = new UnityEvent();
-    public UnityEvent OnPaintComplete { get { return this._onPaintComplete; } }
+    public UnityEvent OnPaintComplete { get { return _onPaintComplete; } }
 
     [SerializeField]
     protected UnityEvent _onPaintNotComplete = new UnityEvent();
-    public UnityEvent OnPaintNotComplete { get { return this._onPaintNotComplete; } }
+    public UnityEvent OnPaintNotComplete { get { return _onPaintNotComplete; } }
 
     [SerializeField]
     protected UnityEvent _onPaintCompleteDelay = new UnityEvent();
-    public UnityEvent OnPaintCompleteDelay { get { return this._onPaintCompleteDelay; } }
+    public UnityEvent OnPaintCompleteDelay { get { return _onPaintCompleteDelay; } }
 
-    public ScribbleTool Tool { get { return this.transform.GetComponent<ScribbleTool>(); } }
+    public ScribbleTool Tool { get { return transform.GetComponent<ScribbleTool>(); } }
     
     public string _formatImage = "{0}.png";
 
@@ -117,9 +117,9 @@ public class BaseTexturePaintTool : MonoBehaviour
             return;
         }
         _canUpdateAndShow = false;
-        UpdateToolTexture(index, (beforeIndex) =>
+        UpdateToolTexture(index, (loadedIndex) =>
         {
-            this.Tool.ResetPainter();
+            Tool.ResetPainter();
         });
     }
 
@@ -140,12 +140,12 @@ public class BaseTexturePaintTool : MonoBehaviour
 
         StartCoroutine(PlayChangeEffect());
 
-        UpdateToolTexture(index, (beforeIndex) =>
+        UpdateToolTexture(index, (loadedIndex) =>
         {
-            this.Tool.ResetPainter();
+            Tool.ResetPainter();
             // This advance loads the texture after the clicked one, so _currentIndex ends one past
             // the clicked index, wrapping at the total.
-            this.StartCoroutine(DelayUpdateUniquePaintTexture());
+            StartCoroutine(DelayUpdateUniquePaintTexture());
         });     
     }
    
@@ -155,11 +155,11 @@ public class BaseTexturePaintTool : MonoBehaviour
         {
             // Runs only when _changeEffectParent is set. The prefab loads asynchronously, and the
             // instance is destroyed after three seconds of play.
-            ResourceRequest rr = Resources.LoadAsync<Particle2DSystem>("Particle/selection_sparkle");
-            yield return rr;
-            if (rr.isDone)
+            ResourceRequest request = Resources.LoadAsync<Particle2DSystem>("Particle/selection_sparkle");
+            yield return request;
+            if (request.isDone)
             {
-                Particle2DSystem particle = Object.Instantiate<Particle2DSystem>(rr.asset as Particle2DSystem);
+                Particle2DSystem particle = Object.Instantiate<Particle2DSystem>(request.asset as Particle2DSystem);
                 if (particle)
                 {
                     Vector3 scale = particle.transform.localScale;
@@ -184,9 +184,9 @@ public class BaseTexturePaintTool : MonoBehaviour
             return;
         }
         _canUpdateAndShow = false;
-        UpdateToolTexture(_currentIndex, (beforeIndex) =>
+        UpdateToolTexture(_currentIndex, (loadedIndex) =>
         {
-            this.Tool.ResetPainter();    
+            Tool.ResetPainter();    
         });
 
     }
@@ -209,7 +209,7 @@ public class BaseTexturePaintTool : MonoBehaviour
         {
             if (null != obj.texture)
             {
-                this.Tool.SetReplaceTexture(obj.texture);
+                Tool.SetReplaceTexture(obj.texture);
 
                 // Releases the previous asset only after the new texture is applied, so the tool
                 // never points at a disposed texture; reloading the same asset keeps it.

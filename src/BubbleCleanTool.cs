@@ -23,7 +23,7 @@ public class BubbleCleanTool : BaseTool
     [SerializeField]
     protected UnityEvent _onCleanDone = new UnityEvent();
 
-    public UnityEvent OnCleanDone { get { return this._onCleanDone; } }
+    public UnityEvent OnCleanDone { get { return _onCleanDone; } }
 
     private bool _isCleanDone = false;
 

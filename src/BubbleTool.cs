@@ -59,7 +59,7 @@ public class BubbleTool : BaseTool
         {
             // Fraction of area points holding a bubble, from 0 to 1; 12 of 48 gives 0.25. With no
             // area points this divides by zero.
-            return (float)_listCheckPoint.Count / (float)_totalCheckPoint;
+            return (float)_listCheckPoint.Count / _totalCheckPoint;
         }
     }
 
@@ -111,7 +111,7 @@ public class BubbleTool : BaseTool
             _hand.gameObject.SetActive(true);
             _hand.transform.SetAsLastSibling();
             _hand.DOKill();
-            _hand.transform.localPosition = this._cacheHandPos;
+            _hand.transform.localPosition = _cacheHandPos;
 
             _hand.color = new Color(1f, 1f, 1f, 0f);
             _hand.DOFade(1f, 0.5f);
@@ -252,15 +252,15 @@ public class BubbleTool : BaseTool
             // 0.5 local units. One call can fill several nearby points.
             if (!_dicBubble.ContainsKey(key) && Vector2.Distance(localPos, pos) < _checkData._gridSize.x * 0.01f)
             {
-                Transform t = MonoBehaviour.Instantiate<Transform>(_bubblePrefab);
-                t.parent = _bubbleContainer;
-                t.localScale = Vector3.zero;
+                Transform bubble = MonoBehaviour.Instantiate<Transform>(_bubblePrefab);
+                bubble.parent = _bubbleContainer;
+                bubble.localScale = Vector3.zero;
                 // Z grows with child count, so later bubbles get a higher z than earlier ones.
-                t.localPosition = new Vector3(pos.x + Random.Range(-_randomOffset, _randomOffset), pos.y + Random.Range(-_randomOffset, _randomOffset), _bubbleContainer.childCount * 0.01f);
+                bubble.localPosition = new Vector3(pos.x + Random.Range(-_randomOffset, _randomOffset), pos.y + Random.Range(-_randomOffset, _randomOffset), _bubbleContainer.childCount * 0.01f);
                 // Grows from zero to the prefab's x scale plus jitter; the same value is used on
                 // all axes.
-                t.DOScale(_bubblePrefab.localScale.x + Random.Range(-_randomScale, _randomScale), 0.3f);
-                _dicBubble[key] = t;
+                bubble.DOScale(_bubblePrefab.localScale.x + Random.Range(-_randomScale, _randomScale), 0.3f);
+                _dicBubble[key] = bubble;
                 _listCheckPoint.Add(pos);
 
                 if (_soundAddBubble)

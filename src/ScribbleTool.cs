@@ -470,9 +470,9 @@ public class ScribbleTool : BaseTool {
 
     //根据_triggerPosition把屏幕坐标换算成世界坐标；
     var triggerTransform = _drag._triggerPosition != null ? _drag._triggerPosition : _drag._dragTarget;
-    var ray = Camera.main.WorldToScreenPoint (triggerTransform.position);
+    var screenPos = Camera.main.WorldToScreenPoint (triggerTransform.position);
 
-    //数组中上的所有painter，都跟着使用相同的ray进行填写；
+    //数组中上的所有painter，都跟着使用相同的screenPos进行填写；
 
     foreach (var item in _arrayPainter) {
 
@@ -486,14 +486,14 @@ public class ScribbleTool : BaseTool {
         item._isUseVectorGraphic = false;
       }
 
-      item.Drawing (ray);
+      item.Drawing (screenPos);
       if (_usePenTexture) {
         item._isUseVectorGraphic = cacheIsUseVectorGraphic;
       }
     }
 
     if (_painterChecker) {
-      _painterChecker.Drawing (ray);
+      _painterChecker.Drawing (screenPos);
       // Progress must go strictly above the target. With a target of 1.0 the callback can never
       // fire.
       if (!_hasSendPainterCheckCallback && _painterChecker.Progress > _checkerTargetPercentage) {
@@ -551,12 +551,12 @@ public class ScribbleTool : BaseTool {
     // it was before.
     if (_scribbleType == ScribbleType.CutShape) {
       var triggerTransform = _drag._triggerPosition != null ? _drag._triggerPosition : _drag._dragTarget;
-      var ray = Camera.main.WorldToScreenPoint (triggerTransform.position);
+      var screenPos = Camera.main.WorldToScreenPoint (triggerTransform.position);
 
       foreach (var item in _arrayPainter) {
         item._isUseVectorGraphic = false;
 
-        item.Drawing (ray, null, true);
+        item.Drawing (screenPos, null, true);
 
         item._isUseVectorGraphic = true;
 
@@ -702,17 +702,17 @@ public class ScribbleTool : BaseTool {
       if (_isFingerMoved && _finger) {
         Vector2 localPoint = Vector2.zero;
 
-        //如果local中存在这个手指的ray的话，拿到这个ray;
+        //如果local中存在这个手指的screenPos的话，拿到这个screenPos;
 
         if (RectTransformUtility.ScreenPointToLocalPointInRectangle (_finger.transform.parent as RectTransform, Input.mousePosition, Camera.main, out localPoint) && _finger.transform.GetSiblingIndex () == _finger.transform.parent.childCount - 1) {
 
           _finger.rectTransform.anchoredPosition = localPoint;
-          var ray = Camera.main.WorldToScreenPoint (_finger.transform.position);
+          var screenPos = Camera.main.WorldToScreenPoint (_finger.transform.position);
 
-          //将ray传到渲染图里去，因为有不同的painter，所以有数组；
+          //将screenPos传到渲染图里去，因为有不同的painter，所以有数组；
 
           foreach (var item in _arrayPainter) {
-            item.Drawing (ray);
+            item.Drawing (screenPos);
           }
         }
       } else {

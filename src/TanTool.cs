@@ -22,9 +22,9 @@ public class TanTool : ScribbleTool {
   /// units down. This happens before base.Start, so that position is the one cached.
   /// </summary>
   protected override void Start () {
-    Vector3 v = _finger.transform.localPosition;
-    v.y -= 1136 - Screen.height;
-    _finger.transform.localPosition = v; 
+    Vector3 fingerPos = _finger.transform.localPosition;
+    fingerPos.y -= 1136 - Screen.height;
+    _finger.transform.localPosition = fingerPos; 
 
     base.Start();
   }

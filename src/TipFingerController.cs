@@ -23,24 +23,23 @@ public class TipFingerController : MonoBehaviour
     /// Moves the finger onto the target's anchored position and bobs it 50 units right and down
     /// forever; the target is assumed to share the finger's parent space.
     /// </summary>
-    public void ShowTipInUGUI(RectTransform rt)
+    public void ShowTipInUGUI(RectTransform target)
     {
-        this._finger.GetComponent<Image>().enabled = true;
+        _finger.GetComponent<Image>().enabled = true;
 
-        RectTransform _rtFinger = this._tipFinger.GetComponent<RectTransform>();
+        RectTransform fingerRect = _tipFinger.GetComponent<RectTransform>();
         // Stops the previous loop first, or two infinite yoyo tweens would stack.
-        _rtFinger.DOKill();
+        fingerRect.DOKill();
 
-        _rtFinger.anchoredPosition = rt.anchoredPosition;
-        _rtFinger.DOAnchorPos(rt.anchoredPosition + new Vector2(50.0F, -50.0F), 0.5F).SetLoops(-1, LoopType.Yoyo);
+        fingerRect.anchoredPosition = target.anchoredPosition;
+        fingerRect.DOAnchorPos(target.anchoredPosition + new Vector2(50.0F, -50.0F), 0.5F).SetLoops(-1, LoopType.Yoyo);
     }
 
     public void HideTipInUGUI()
     {
-        this._finger.GetComponent<Image>().enabled = false;
+        _finger.GetComponent<Image>().enabled = false;
 
-        RectTransform _rtFinger = this._tipFinger.GetComponent<RectTransform>();
         // Hiding alone would leave the infinite loop running on the invisible finger.
-        _rtFinger.DOKill();
+        _tipFinger.GetComponent<RectTransform>().DOKill();
     }
 }

@@ -41,7 +41,7 @@ public class ToolClean : MonoBehaviour {
 	private CollisionTriggerTool _tipTool = null;
 
 	void Start () {
-		_water.GetComponent<Renderer>().enabled = true;
+		_water.enabled = true;
 		Color t_color = _water.color;
 		// Water starts transparent; CheckWaterDone waits for its alpha to reach 1.
 		_water.color = new Color (t_color.r, t_color.g, t_color.b, 0.0f);
@@ -212,7 +212,7 @@ public class ToolClean : MonoBehaviour {
 		if (null == _tipTool) {
 			return;
 		}
-		List<Collider2D> t_listViewSpot = _tipTool.GetComponent<CollisionTriggerTool>()._colliders;
+		List<Collider2D> t_listViewSpot = _tipTool._colliders;
 		for (int i = 0 ; i < t_listViewSpot.Count ; i ++) {
 			Collider2D t_viewSpot = t_listViewSpot[i];
 			if (null == t_viewSpot) {
@@ -230,7 +230,7 @@ public class ToolClean : MonoBehaviour {
 				t_tip.DOLocalMove(new Vector3(0.3f, 0.5f, 0f), 0.5f).SetRelative().SetLoops(-1, LoopType.Yoyo);
 			}
 			SpriteRenderer t_render = t_tip.GetComponent<SpriteRenderer>();
-			t_render.GetComponent<Renderer>().enabled = isShow;
+			t_render.enabled = isShow;
 		}
 	}
 

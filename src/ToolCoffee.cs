@@ -17,7 +17,7 @@ public class ToolCoffee : BaseTriggerPopupTool {
 		base.ShowPopup (colliderObj);
 		string t_panelName = "Level2CoffeeCanvas";
 		Level2CoffeeCanvasController t_panelPrefab = Resources.Load<Level2CoffeeCanvasController> ("Level2/DesignCoffee/" + t_panelName);
-		Level2CoffeeCanvasController t_popup = Instantiate (t_panelPrefab).GetComponent<Level2CoffeeCanvasController> ();
+		Level2CoffeeCanvasController t_popup = Instantiate (t_panelPrefab);
 		t_popup.name = t_panelName;
 		t_popup._target = _cup;
 		t_popup.CloseCallback = new CallbackType.CallbackB(PopupClose);

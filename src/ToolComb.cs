@@ -59,31 +59,31 @@ public class ToolComb : MonoBehaviour
             return;
         }
 
-        SpriteRenderer _frontBeforeFront = _arrayHairFront[index - 1];
-        SpriteRenderer _frontBeforeBack = _arrayHairBack[index - 1];
+        SpriteRenderer beforeFront = _arrayHairFront[index - 1];
+        SpriteRenderer beforeBack = _arrayHairBack[index - 1];
 
 
-        SpriteRenderer _frontAfterFront = _arrayHairFront[index];
-        SpriteRenderer _frontAfterBack = _arrayHairBack[index];
+        SpriteRenderer afterFront = _arrayHairFront[index];
+        SpriteRenderer afterBack = _arrayHairBack[index];
 
         Sequence changeColorSeq = DOTween.Sequence();
         changeColorSeq.AppendCallback(() =>
         {
             AudioManager.Instance.PlaySoundEffect(ResPath.SFX_SHINY, 1);
-            _frontAfterFront.enabled = true;
-            _frontAfterBack.enabled = true;
+            afterFront.enabled = true;
+            afterBack.enabled = true;
 
             // From() makes the new sprite start at alpha 0.8 and tween to its current alpha.
-            _frontAfterFront.DOFade(0.8f, 0.6f).From();
-            _frontAfterBack.DOFade(0.8f, 0.6f).From();
+            afterFront.DOFade(0.8f, 0.6f).From();
+            afterBack.DOFade(0.8f, 0.6f).From();
         });
         // The old stage starts fading 0.3 s after the new one appears, so both overlap briefly and
         // no bare frame shows.
         changeColorSeq.AppendInterval(0.3f);
         changeColorSeq.AppendCallback(() =>
         {
-            _frontBeforeFront.DOFade(0f, 0.3f);
-            _frontBeforeBack.DOFade(0f, 0.3f);
+            beforeFront.DOFade(0f, 0.3f);
+            beforeBack.DOFade(0f, 0.3f);
 
 
         });
@@ -92,20 +92,20 @@ public class ToolComb : MonoBehaviour
     //Hair Function
     private void MessyToClean()
     {
-        float _waitTime = 1.2f;
+        float waitTime = 1.2f;
         // Set at once, before the sequence plays, so further combing cannot start a second change.
         _isHairCombDone = true;
         Sequence levelDoneColorSeq = DOTween.Sequence();
         levelDoneColorSeq.AppendCallback(() => { ChangeHair(1); });
-        levelDoneColorSeq.AppendInterval(_waitTime);
+        levelDoneColorSeq.AppendInterval(waitTime);
         levelDoneColorSeq.AppendCallback(() => { ChangeHair(2); });
-        levelDoneColorSeq.AppendInterval(_waitTime);
+        levelDoneColorSeq.AppendInterval(waitTime);
         levelDoneColorSeq.AppendCallback(() =>
         {
             ChangeHair(3);
             OnTriggerDone.Invoke();
         });
-        levelDoneColorSeq.AppendInterval(_waitTime);
+        levelDoneColorSeq.AppendInterval(waitTime);
         levelDoneColorSeq.AppendCallback(() => { ChangeHair(4); });
     }
 
@@ -123,8 +123,8 @@ public class ToolComb : MonoBehaviour
             return;
         }
 
-        GameObject obj = tool.CurrentCollider.gameObject;
-        if (obj.tag != "MessyHair")
+        GameObject hairArea = tool.CurrentCollider.gameObject;
+        if (hairArea.tag != "MessyHair")
         {
             return;
         }
@@ -134,17 +134,17 @@ public class ToolComb : MonoBehaviour
         if (_triggerTime == -1)
         {
             _triggerTime = Time.time;
-            _hairAreaWidth = obj.GetComponent<BoxCollider2D>().size.x;
+            _hairAreaWidth = hairArea.GetComponent<BoxCollider2D>().size.x;
         }
         else
         {
-            ShowHairFall(obj.transform);
+            ShowHairFall(hairArea.transform);
             if (!_isHairCombDone
                 && !_hasTriggerDone
                 && (Time.time - _triggerTime) > _targetTriggerTime)
             {
                 // Removing the collider stops this hair area from triggering the comb again.
-                DestroyImmediate(obj.GetComponent<BoxCollider2D>(), true);
+                DestroyImmediate(hairArea.GetComponent<BoxCollider2D>(), true);
                 _hasTriggerDone = true;
                 MessyToClean();
             }

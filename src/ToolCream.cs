@@ -28,25 +28,25 @@ public class ToolCream : MonoBehaviour {
 	{
 		if (!tool.CurrentCollider) 
 			return;		
-		GameObject obj = tool.CurrentCollider.gameObject;
-		if (obj.tag != "Wrinkle")
+		GameObject wrinkle = tool.CurrentCollider.gameObject;
+		if (wrinkle.tag != "Wrinkle")
 			return;
 		GameObject newCream = Instantiate (_prefabCream);
 		Vector3 scale = newCream.transform.localScale;
-		newCream.transform.SetParent (obj.transform.parent);
-		newCream.transform.localPosition = obj.transform.localPosition;
+		newCream.transform.SetParent (wrinkle.transform.parent);
+		newCream.transform.localPosition = wrinkle.transform.localPosition;
 		newCream.transform.localScale = scale;
 		// The wrinkle is destroyed at once so a later trigger on the same spot finds no "Wrinkle"
 		// tag and cannot count it twice.
-		DestroyImmediate (obj.gameObject, true);
-		SpriteRenderer _renderer = newCream.GetComponent<SpriteRenderer> ();
-		Sequence mSequence = DOTween.Sequence ();
-		mSequence.AppendCallback (()=>{
+		DestroyImmediate (wrinkle.gameObject, true);
+		SpriteRenderer creamRenderer = newCream.GetComponent<SpriteRenderer> ();
+		Sequence sequence = DOTween.Sequence ();
+		sequence.AppendCallback (()=>{
 			AudioManager.Instance.PlaySoundEffect (_effectCream, 1, 0);
 		});
 		// The count runs when the sequence starts, not after the 2-second fade, so the mission can
 		// complete while the last cream is still visible.
-		mSequence.AppendCallback (()=>{
+		sequence.AppendCallback (()=>{
 			_currentDoneWrinkle++;
 			if(_currentDoneWrinkle >= _totalWrinkle)
 			{
@@ -57,8 +57,8 @@ public class ToolCream : MonoBehaviour {
 				OnMissionDone.Invoke();
 			}
 		});
-		mSequence.Append (_renderer.DOFade (0f, 2f).SetEase(Ease.Linear));
-		mSequence.OnComplete (() => {
+		sequence.Append (creamRenderer.DOFade (0f, 2f).SetEase(Ease.Linear));
+		sequence.OnComplete (() => {
 			DestroyImmediate(newCream, true);
 			AudioManager.Instance.PlaySoundEffect (ResPath.SFX_SHINY);
 		});

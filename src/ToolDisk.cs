@@ -16,7 +16,7 @@ public class ToolDisk : BaseTriggerPopupTool {
 		base.ShowPopup (colliderObj);
 		string t_panelName = "Level2PuzzleCanvas";
 		Level2PuzzleCanvasController t_panelPrefab = Resources.Load<Level2PuzzleCanvasController> ("Level2/DesignPuzzle/" + t_panelName);
-		Level2PuzzleCanvasController t_popup = Instantiate (t_panelPrefab).GetComponent<Level2PuzzleCanvasController> ();
+		Level2PuzzleCanvasController t_popup = Instantiate (t_panelPrefab);
 		t_popup.name = t_panelName;
 		t_popup._target = _target;
 		t_popup.CloseCallback = new CallbackType.CallbackB(PopupClose);

@@ -60,16 +60,16 @@ public class ToolDuster : MonoBehaviour {
 		// The count goes up by 2 per cleared spot, two sprite frames per spot; the frames change
 		// only while both next indices are inside _states.
 		if (_doneCount + 2 < _states.Length) {
-			int t_st1 = _doneCount + 1;
+			int t_stateIndex1 = _doneCount + 1;
 			Sequence t_seq = DOTween.Sequence ();
 			t_seq.AppendInterval (0.2f);
 			t_seq.AppendCallback (()=>{
-				transform.GetComponent <UGUIDrag> ()._dragTarget.GetComponent<UnityEngine.UI.Image> ().sprite = _states[t_st1];
+				transform.GetComponent <UGUIDrag> ()._dragTarget.GetComponent<UnityEngine.UI.Image> ().sprite = _states[t_stateIndex1];
 			});
-			int t_st2 = _doneCount + 2;
+			int t_stateIndex2 = _doneCount + 2;
 			t_seq.AppendInterval (0.2f);
 			t_seq.AppendCallback (()=>{
-				transform.GetComponent <UGUIDrag> ()._dragTarget.GetComponent<UnityEngine.UI.Image> ().sprite = _states[t_st2];
+				transform.GetComponent <UGUIDrag> ()._dragTarget.GetComponent<UnityEngine.UI.Image> ().sprite = _states[t_stateIndex2];
 			});
 		}
 		spriteRenderer.DOFade (t_toAlpha, 0.4f).OnComplete (()=>{
@@ -100,7 +100,7 @@ public class ToolDuster : MonoBehaviour {
 		if (null == _tipTool) {
 			return;
 		}
-		List<Collider2D> t_listViewSpot = _tipTool.GetComponent<CollisionTriggerTool>()._colliders;
+		List<Collider2D> t_listViewSpot = _tipTool._colliders;
 		for (int i = 0 ; i < t_listViewSpot.Count ; i ++) {
 			Collider2D t_viewSpot = t_listViewSpot[i];
 			if (null == t_viewSpot) {
@@ -118,7 +118,7 @@ public class ToolDuster : MonoBehaviour {
 				t_tip.DOLocalMove(new Vector3(0.3f, 0.5f, 0f), 0.5f).SetRelative().SetLoops(-1, LoopType.Yoyo);
 			}
 			SpriteRenderer t_render = t_tip.GetComponent<SpriteRenderer>();
-			t_render.GetComponent<Renderer>().enabled = isShow;
+			t_render.enabled = isShow;
 		}
 	}
 

@@ -42,12 +42,12 @@ public class ToolForceps : MonoBehaviour {
 	{
 		if (!tool.CurrentCollider) 
 			return;		
-		string tag = tool.CurrentCollider.gameObject.tag;
-		if (tag == "MessyEyebrow") {
+		string colliderTag = tool.CurrentCollider.gameObject.tag;
+		if (colliderTag == "MessyEyebrow") {
 			HandleMessyEyebrow (tool);
 			return;
 		}
-		if (tag == "Plate") {
+		if (colliderTag == "Plate") {
 			HandlePlate (tool);
 			return;
 		}
@@ -61,15 +61,15 @@ public class ToolForceps : MonoBehaviour {
 		_hasPickUpMessy = false;
 		if (null == _messyEyebrow)
 			return;		
-		Sequence mSequence = DOTween.Sequence ();
-		mSequence.AppendCallback (()=>{
+		Sequence sequence = DOTween.Sequence ();
+		sequence.AppendCallback (()=>{
 			_messyEyebrow.gameObject.SetActive(true);
 			// Its collider, off since the pickup, comes back so the hair can be picked again.
 			_messyEyebrow.GetComponent<BoxCollider2D> ().enabled = true;
 			_messyOnTool.enabled = false;
 		});
-		mSequence.Append (_messyOnTool.GetComponent<RectTransform> ().DOScale (Vector3.one, 0.1f).From ().SetEase (Ease.OutBack));
-		mSequence.Append (_plate.DOLocalMoveX (-7.14f, 0.5f));
+		sequence.Append (_messyOnTool.GetComponent<RectTransform> ().DOScale (Vector3.one, 0.1f).From ().SetEase (Ease.OutBack));
+		sequence.Append (_plate.DOLocalMoveX (-7.14f, 0.5f));
 	}
 
 	private void HandleMessyEyebrow(CollisionTriggerTool tool)
@@ -81,19 +81,18 @@ public class ToolForceps : MonoBehaviour {
 		AudioManager.Instance.PlaySoundEffect (_voOuch, 1f, 0);
 		_hasPutToPlate = false;
 		_hasPickUpMessy = true;
-		GameObject obj = tool.CurrentCollider.gameObject;
-		_messyEyebrow = obj.transform;
+		_messyEyebrow = tool.CurrentCollider.gameObject.transform;
 		// The picked hair's collider is turned off so the held tool cannot trigger it again.
 		_messyEyebrow.GetComponent<BoxCollider2D> ().enabled = false;
-		Sequence mSequence = DOTween.Sequence ();
-		mSequence.AppendCallback (()=>{
+		Sequence sequence = DOTween.Sequence ();
+		sequence.AppendCallback (()=>{
 			AudioManager.Instance.PlaySoundEffect (_effectPickupMessy, 1f, 0);
 			_messyEyebrow.gameObject.SetActive(false);
 			_messyOnTool.enabled = true;
 		});
-		mSequence.Append (_messyOnTool.GetComponent<RectTransform> ().DOScale (Vector3.zero, 0.5f).From ().SetEase (Ease.OutBack));
+		sequence.Append (_messyOnTool.GetComponent<RectTransform> ().DOScale (Vector3.zero, 0.5f).From ().SetEase (Ease.OutBack));
 		// Slides the plate into view; ReleaseHand and HandlePlate both move it back out to -7.14.
-		mSequence.Append (_plate.DOLocalMoveX (-0.83f, 0.5f).OnStart(()=>{
+		sequence.Append (_plate.DOLocalMoveX (-0.83f, 0.5f).OnStart(()=>{
 			AudioManager.Instance.PlaySoundEffect(ResPath.SFX_TOOLBAR_ENTER, 1f, 0);
 		}));
 
@@ -109,45 +108,45 @@ public class ToolForceps : MonoBehaviour {
 		// The count rises before the animation, so the hair's slot uses the new count: the first
 		// hair sits at x = -0.15 + 1*0.6 = 0.45, the second at 1.05.
 		_messyDoneCount++;
-		GameObject obj = tool.CurrentCollider.gameObject;
+		GameObject plateObj = tool.CurrentCollider.gameObject;
 		// This turns off the collider of the object just hit, which is the plate, so it cannot
 		// trigger again during the drop animation; it is back on once the drop is over.
-		obj.GetComponent<BoxCollider2D> ().enabled = false;
+		plateObj.GetComponent<BoxCollider2D> ().enabled = false;
 		UGUIDrag uiDrag = tool.GetComponent<UGUIDrag> ();
 		// Dragging stays locked until the tool is back in place and OnPutToPlateDone has fired.
 		uiDrag.IsCanDrag = false;
-		Sequence mSequence = DOTween.Sequence ();
-		mSequence.AppendCallback (()=>{
+		Sequence sequence = DOTween.Sequence ();
+		sequence.AppendCallback (()=>{
 			_messyOnTool.enabled = false;
 			_messyEyebrow.gameObject.SetActive(true);
 			_messyEyebrow.SetParent (_plate);
 			_messyEyebrow.GetComponent<SpriteRenderer> ().sortingOrder = _plate.GetComponent<SpriteRenderer> ().sortingOrder + 1;
 			_messyEyebrow.localPosition = new Vector3 (-0.15f + _messyDoneCount * 0.6f, 0.2f, 0);
 			_messyEyebrow.localScale = Vector3.one;
-			Sequence mmsequence = DOTween.Sequence();
-			mmsequence.Append (_messyEyebrow.DOLocalMoveY (1f, 0.2f).SetRelative ().SetEase (Ease.InSine));
-			mmsequence.Append (_messyEyebrow.DOLocalMoveY (-1f, 0.1f).SetRelative ().SetEase (Ease.OutSine));
-			mmsequence.AppendCallback (()=>{
+			Sequence hopSequence = DOTween.Sequence();
+			hopSequence.Append (_messyEyebrow.DOLocalMoveY (1f, 0.2f).SetRelative ().SetEase (Ease.InSine));
+			hopSequence.Append (_messyEyebrow.DOLocalMoveY (-1f, 0.1f).SetRelative ().SetEase (Ease.OutSine));
+			hopSequence.AppendCallback (()=>{
 				AudioManager.Instance.PlaySoundEffect (_effectPutMessy, 1f, 0);
 			});
 		});
-		mSequence.AppendInterval (0.5f);
-		mSequence.AppendCallback (()=>{
+		sequence.AppendInterval (0.5f);
+		sequence.AppendCallback (()=>{
 			uiDrag.BackScale();
 			uiDrag.BackRotation();
 			uiDrag.BackPosition();
 		});
-		mSequence.Append (_plate.DOLocalMoveX (-7.14f, 0.5f));
-		mSequence.AppendInterval (0.2f);
-		mSequence.AppendCallback(()=>{
-			obj.GetComponent<BoxCollider2D> ().enabled = true;
+		sequence.Append (_plate.DOLocalMoveX (-7.14f, 0.5f));
+		sequence.AppendInterval (0.2f);
+		sequence.AppendCallback(()=>{
+			plateObj.GetComponent<BoxCollider2D> ().enabled = true;
 			// Cleared before dragging is back on, so a new pickup right after keeps its hair.
 			_messyEyebrow = null;
 			uiDrag.IsCanDrag = true;
 			OnPutToPlateDone.Invoke();
 		});
-		mSequence.AppendInterval (0.2f);
-		mSequence.AppendCallback (()=>{
+		sequence.AppendInterval (0.2f);
+		sequence.AppendCallback (()=>{
 			if(_messyDoneCount >= _totalMessy)
 			{
 				DestroyImmediate(_plate.gameObject, true);

@@ -47,22 +47,22 @@ public class ToolLevel5Comb : MonoBehaviour {
 		if (index < 1 || index >= _arrayHairFront.Length)
 			return;
 		
-		SpriteRenderer _frontBeforeFront = _arrayHairFront [index - 1];
-		SpriteRenderer _frontBeforeBack = _arrayHairBack [index - 1];
-		SpriteRenderer _frontAfterFront = _arrayHairFront [index];
-		SpriteRenderer _frontAfterBack = _arrayHairBack [index];
-		Sequence mSequence = DOTween.Sequence ();
-		mSequence.AppendCallback (() => {
+		SpriteRenderer beforeFront = _arrayHairFront [index - 1];
+		SpriteRenderer beforeBack = _arrayHairBack [index - 1];
+		SpriteRenderer afterFront = _arrayHairFront [index];
+		SpriteRenderer afterBack = _arrayHairBack [index];
+		Sequence sequence = DOTween.Sequence ();
+		sequence.AppendCallback (() => {
 			AudioManager.Instance.PlaySoundEffect (ResPath.SFX_SHINY, 1f, 0);
-			_frontAfterFront.enabled = true;
-			_frontAfterBack.enabled = true;
-			_frontAfterFront.DOFade (0.8f, 0.6f).From ();
-			_frontAfterBack.DOFade (0.8f, 0.6f).From ();
+			afterFront.enabled = true;
+			afterBack.enabled = true;
+			afterFront.DOFade (0.8f, 0.6f).From ();
+			afterBack.DOFade (0.8f, 0.6f).From ();
 		});
-		mSequence.AppendInterval (0.3f);
-		mSequence.AppendCallback (() => {			
-			_frontBeforeFront.DOFade (0f, 0.3f);
-			_frontBeforeBack.DOFade (0f, 0.3f);
+		sequence.AppendInterval (0.3f);
+		sequence.AppendCallback (() => {			
+			beforeFront.DOFade (0f, 0.3f);
+			beforeBack.DOFade (0f, 0.3f);
 		});
 	}
 
@@ -70,22 +70,22 @@ public class ToolLevel5Comb : MonoBehaviour {
 	{
 		float perTime = 1.2f;
 		_isHairCombDone = true;
-		Sequence mSequence = DOTween.Sequence ();
-		mSequence.AppendCallback (() => {
+		Sequence sequence = DOTween.Sequence ();
+		sequence.AppendCallback (() => {
 			ChangeHair(1);
 		});
-		mSequence.AppendInterval (perTime);
-		mSequence.AppendCallback (() => {
+		sequence.AppendInterval (perTime);
+		sequence.AppendCallback (() => {
 			ChangeHair(2);
 		});
-		mSequence.AppendInterval (perTime);
-		mSequence.AppendCallback (() => {
+		sequence.AppendInterval (perTime);
+		sequence.AppendCallback (() => {
 			ChangeHair(3);
 			// OnTriggerDone fires at the third step, before the fourth change has played.
 			OnTriggerDone.Invoke();
 		});
-		mSequence.AppendInterval (perTime);
-		mSequence.AppendCallback (() => {
+		sequence.AppendInterval (perTime);
+		sequence.AppendCallback (() => {
 			ChangeHair(4);
 		});
 	}
@@ -96,20 +96,20 @@ public class ToolLevel5Comb : MonoBehaviour {
 			return;
 		if (!tool.CurrentCollider.gameObject.activeSelf)
 			return;
-		GameObject obj = tool.CurrentCollider.gameObject;
-		if (obj.tag != "MessyHair")
+		GameObject hairArea = tool.CurrentCollider.gameObject;
+		if (hairArea.tag != "MessyHair")
 			return;
 		// -1 means the comb is not in the hair area; the first contact only starts the timer and
 		// records the area's width.
 		if (_triggerTime == -1) {
 			_triggerTime = Time.time;
-			_hairAreaWidth = obj.GetComponent<BoxCollider2D> ().size.x;
+			_hairAreaWidth = hairArea.GetComponent<BoxCollider2D> ().size.x;
 		} else {
-			ShowHairFall (obj.transform);
+			ShowHairFall (hairArea.transform);
 			
 			if (!_isHairCombDone && !_hasTriggerDone) {
 				if (Time.time - _triggerTime > _targetTriggerTime) {
-					DestroyImmediate (obj.GetComponent<BoxCollider2D> (), true);
+					DestroyImmediate (hairArea.GetComponent<BoxCollider2D> (), true);
 					_hasTriggerDone = true;
 					MessyToClean ();
 				}
@@ -123,26 +123,25 @@ public class ToolLevel5Comb : MonoBehaviour {
 			return;
 		}
 		_canFallMessy = false;
-		var asset = Resources.Load<Transform> ("Level1/MessyHairFall");
-		var messy = Instantiate (asset);
+		var messy = Instantiate (Resources.Load<Transform> ("Level1/MessyHairFall"));
 		// Strands spread around the area's centre by its width, set on first contact.
-		float xxx = _hairAreaWidth / 2;
+		float halfWidth = _hairAreaWidth / 2;
 		messy.SetParent (hair);
-		messy.localPosition = new Vector3 (UnityEngine.Random.Range (0, xxx) - xxx / 2, 0, 0);
+		messy.localPosition = new Vector3 (UnityEngine.Random.Range (0, halfWidth) - halfWidth / 2, 0, 0);
 		float scale = UnityEngine.Random.Range (0.4f, 1f);
 		messy.localScale = new Vector3(scale, scale, 1);
-		float duartion = 3f;
-		Sequence mSequence = DOTween.Sequence ();
-		mSequence.Append (messy.DOLocalMoveY(-5, duartion));
-		mSequence.Join(messy.GetComponent<SpriteRenderer>().DOFade(0.1f, duartion).SetEase(Ease.OutSine));
-		mSequence.Join(messy.DOLocalRotate(new Vector3(0, 0, 82), duartion, RotateMode.Fast));
-		mSequence.AppendCallback (()=>{
+		float duration = 3f;
+		Sequence sequence = DOTween.Sequence ();
+		sequence.Append (messy.DOLocalMoveY(-5, duration));
+		sequence.Join(messy.GetComponent<SpriteRenderer>().DOFade(0.1f, duration).SetEase(Ease.OutSine));
+		sequence.Join(messy.DOLocalRotate(new Vector3(0, 0, 82), duration, RotateMode.Fast));
+		sequence.AppendCallback (()=>{
 			DestroyImmediate(messy.gameObject, true);
 		});
 		// Allows at most one falling strand every 0.8 seconds.
-		Sequence mseqDelay = DOTween.Sequence ();
-		mseqDelay.AppendInterval (0.8f);
-		mseqDelay.AppendCallback (()=>{
+		Sequence delaySequence = DOTween.Sequence ();
+		delaySequence.AppendInterval (0.8f);
+		delaySequence.AppendCallback (()=>{
 			_canFallMessy = true;
 		});
 	}

@@ -28,7 +28,7 @@ public class ToolLipstick : BaseTriggerPopupTool
         string prefabName = "Level1LipDesignCanvas";
         // The prefab lives at Resources/Level1/DesignLip/Level1LipDesignCanvas; renaming it breaks
         // this load.
-        Level1DesignCanvasController panel = Instantiate(Resources.Load<Level1DesignCanvasController>("Level1/DesignLip/" + prefabName)).GetComponent<Level1DesignCanvasController>();
+        Level1DesignCanvasController panel = Instantiate(Resources.Load<Level1DesignCanvasController>("Level1/DesignLip/" + prefabName));
         panel.gameObject.name = prefabName;
         panel._target = _target;
         panel.CloseCallback = PopupClose;

@@ -16,7 +16,7 @@ public class ToolPaint : BaseTriggerPopupTool {
 		base.ShowPopup (colliderObj);
 		string t_panelName = "Level2PaintCanvas";
 		Level2PaintColorCanvasController t_panelPrefab = Resources.Load<Level2PaintColorCanvasController> ("Level2/DesignPaint/" + t_panelName);
-		Level2PaintColorCanvasController t_popup = Instantiate (t_panelPrefab).GetComponent<Level2PaintColorCanvasController> ();
+		Level2PaintColorCanvasController t_popup = Instantiate (t_panelPrefab);
 		t_popup.name = t_panelName;
 		t_popup._target = _target;
 		t_popup.CloseCallback = new CallbackType.CallbackB(PopupClose);
