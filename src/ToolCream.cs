@@ -40,13 +40,13 @@ public class ToolCream : MonoBehaviour {
 		// tag and cannot count it twice.
 		DestroyImmediate (wrinkle.gameObject, true);
 		SpriteRenderer creamRenderer = newCream.GetComponent<SpriteRenderer> ();
-		Sequence sequence = DOTween.Sequence ();
-		sequence.AppendCallback (()=>{
+		Sequence mSequence = DOTween.Sequence ();
+		mSequence.AppendCallback (()=>{
 			AudioManager.Instance.PlaySoundEffect (_effectCream, 1, 0);
 		});
 		// The count runs when the sequence starts, not after the 2-second fade, so the mission can
 		// complete while the last cream is still visible.
-		sequence.AppendCallback (()=>{
+		mSequence.AppendCallback (()=>{
 			_currentDoneWrinkle++;
 			if(_currentDoneWrinkle >= _totalWrinkle)
 			{
@@ -57,8 +57,8 @@ public class ToolCream : MonoBehaviour {
 				OnMissionDone.Invoke();
 			}
 		});
-		sequence.Append (creamRenderer.DOFade (0f, 2f).SetEase(Ease.Linear));
-		sequence.OnComplete (() => {
+		mSequence.Append (creamRenderer.DOFade (0f, 2f).SetEase(Ease.Linear));
+		mSequence.OnComplete (() => {
 			DestroyImmediate(newCream, true);
 			AudioManager.Instance.PlaySoundEffect (ResPath.SFX_SHINY);
 		});

@@ -61,15 +61,15 @@ public class ToolForceps : MonoBehaviour {
 		_hasPickUpMessy = false;
 		if (null == _messyEyebrow)
 			return;		
-		Sequence sequence = DOTween.Sequence ();
-		sequence.AppendCallback (()=>{
+		Sequence mSequence = DOTween.Sequence ();
+		mSequence.AppendCallback (()=>{
 			_messyEyebrow.gameObject.SetActive(true);
 			// Its collider, off since the pickup, comes back so the hair can be picked again.
 			_messyEyebrow.GetComponent<BoxCollider2D> ().enabled = true;
 			_messyOnTool.enabled = false;
 		});
-		sequence.Append (_messyOnTool.GetComponent<RectTransform> ().DOScale (Vector3.one, 0.1f).From ().SetEase (Ease.OutBack));
-		sequence.Append (_plate.DOLocalMoveX (-7.14f, 0.5f));
+		mSequence.Append (_messyOnTool.GetComponent<RectTransform> ().DOScale (Vector3.one, 0.1f).From ().SetEase (Ease.OutBack));
+		mSequence.Append (_plate.DOLocalMoveX (-7.14f, 0.5f));
 	}
 
 	private void HandleMessyEyebrow(CollisionTriggerTool tool)
@@ -84,15 +84,15 @@ public class ToolForceps : MonoBehaviour {
 		_messyEyebrow = tool.CurrentCollider.gameObject.transform;
 		// The picked hair's collider is turned off so the held tool cannot trigger it again.
 		_messyEyebrow.GetComponent<BoxCollider2D> ().enabled = false;
-		Sequence sequence = DOTween.Sequence ();
-		sequence.AppendCallback (()=>{
+		Sequence mSequence = DOTween.Sequence ();
+		mSequence.AppendCallback (()=>{
 			AudioManager.Instance.PlaySoundEffect (_effectPickupMessy, 1f, 0);
 			_messyEyebrow.gameObject.SetActive(false);
 			_messyOnTool.enabled = true;
 		});
-		sequence.Append (_messyOnTool.GetComponent<RectTransform> ().DOScale (Vector3.zero, 0.5f).From ().SetEase (Ease.OutBack));
+		mSequence.Append (_messyOnTool.GetComponent<RectTransform> ().DOScale (Vector3.zero, 0.5f).From ().SetEase (Ease.OutBack));
 		// Slides the plate into view; ReleaseHand and HandlePlate both move it back out to -7.14.
-		sequence.Append (_plate.DOLocalMoveX (-0.83f, 0.5f).OnStart(()=>{
+		mSequence.Append (_plate.DOLocalMoveX (-0.83f, 0.5f).OnStart(()=>{
 			AudioManager.Instance.PlaySoundEffect(ResPath.SFX_TOOLBAR_ENTER, 1f, 0);
 		}));
 
@@ -115,8 +115,8 @@ public class ToolForceps : MonoBehaviour {
 		UGUIDrag uiDrag = tool.GetComponent<UGUIDrag> ();
 		// Dragging stays locked until the tool is back in place and OnPutToPlateDone has fired.
 		uiDrag.IsCanDrag = false;
-		Sequence sequence = DOTween.Sequence ();
-		sequence.AppendCallback (()=>{
+		Sequence mSequence = DOTween.Sequence ();
+		mSequence.AppendCallback (()=>{
 			_messyOnTool.enabled = false;
 			_messyEyebrow.gameObject.SetActive(true);
 			_messyEyebrow.SetParent (_plate);
@@ -130,23 +130,23 @@ public class ToolForceps : MonoBehaviour {
 				AudioManager.Instance.PlaySoundEffect (_effectPutMessy, 1f, 0);
 			});
 		});
-		sequence.AppendInterval (0.5f);
-		sequence.AppendCallback (()=>{
+		mSequence.AppendInterval (0.5f);
+		mSequence.AppendCallback (()=>{
 			uiDrag.BackScale();
 			uiDrag.BackRotation();
 			uiDrag.BackPosition();
 		});
-		sequence.Append (_plate.DOLocalMoveX (-7.14f, 0.5f));
-		sequence.AppendInterval (0.2f);
-		sequence.AppendCallback(()=>{
+		mSequence.Append (_plate.DOLocalMoveX (-7.14f, 0.5f));
+		mSequence.AppendInterval (0.2f);
+		mSequence.AppendCallback(()=>{
 			plateObj.GetComponent<BoxCollider2D> ().enabled = true;
 			// Cleared before dragging is back on, so a new pickup right after keeps its hair.
 			_messyEyebrow = null;
 			uiDrag.IsCanDrag = true;
 			OnPutToPlateDone.Invoke();
 		});
-		sequence.AppendInterval (0.2f);
-		sequence.AppendCallback (()=>{
+		mSequence.AppendInterval (0.2f);
+		mSequence.AppendCallback (()=>{
 			if(_messyDoneCount >= _totalMessy)
 			{
 				DestroyImmediate(_plate.gameObject, true);

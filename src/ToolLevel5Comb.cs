@@ -51,16 +51,16 @@ public class ToolLevel5Comb : MonoBehaviour {
 		SpriteRenderer beforeBack = _arrayHairBack [index - 1];
 		SpriteRenderer afterFront = _arrayHairFront [index];
 		SpriteRenderer afterBack = _arrayHairBack [index];
-		Sequence sequence = DOTween.Sequence ();
-		sequence.AppendCallback (() => {
+		Sequence mSequence = DOTween.Sequence ();
+		mSequence.AppendCallback (() => {
 			AudioManager.Instance.PlaySoundEffect (ResPath.SFX_SHINY, 1f, 0);
 			afterFront.enabled = true;
 			afterBack.enabled = true;
 			afterFront.DOFade (0.8f, 0.6f).From ();
 			afterBack.DOFade (0.8f, 0.6f).From ();
 		});
-		sequence.AppendInterval (0.3f);
-		sequence.AppendCallback (() => {			
+		mSequence.AppendInterval (0.3f);
+		mSequence.AppendCallback (() => {			
 			beforeFront.DOFade (0f, 0.3f);
 			beforeBack.DOFade (0f, 0.3f);
 		});
@@ -70,22 +70,22 @@ public class ToolLevel5Comb : MonoBehaviour {
 	{
 		float perTime = 1.2f;
 		_isHairCombDone = true;
-		Sequence sequence = DOTween.Sequence ();
-		sequence.AppendCallback (() => {
+		Sequence mSequence = DOTween.Sequence ();
+		mSequence.AppendCallback (() => {
 			ChangeHair(1);
 		});
-		sequence.AppendInterval (perTime);
-		sequence.AppendCallback (() => {
+		mSequence.AppendInterval (perTime);
+		mSequence.AppendCallback (() => {
 			ChangeHair(2);
 		});
-		sequence.AppendInterval (perTime);
-		sequence.AppendCallback (() => {
+		mSequence.AppendInterval (perTime);
+		mSequence.AppendCallback (() => {
 			ChangeHair(3);
 			// OnTriggerDone fires at the third step, before the fourth change has played.
 			OnTriggerDone.Invoke();
 		});
-		sequence.AppendInterval (perTime);
-		sequence.AppendCallback (() => {
+		mSequence.AppendInterval (perTime);
+		mSequence.AppendCallback (() => {
 			ChangeHair(4);
 		});
 	}
@@ -131,17 +131,17 @@ public class ToolLevel5Comb : MonoBehaviour {
 		float scale = UnityEngine.Random.Range (0.4f, 1f);
 		messy.localScale = new Vector3(scale, scale, 1);
 		float duration = 3f;
-		Sequence sequence = DOTween.Sequence ();
-		sequence.Append (messy.DOLocalMoveY(-5, duration));
-		sequence.Join(messy.GetComponent<SpriteRenderer>().DOFade(0.1f, duration).SetEase(Ease.OutSine));
-		sequence.Join(messy.DOLocalRotate(new Vector3(0, 0, 82), duration, RotateMode.Fast));
-		sequence.AppendCallback (()=>{
+		Sequence mSequence = DOTween.Sequence ();
+		mSequence.Append (messy.DOLocalMoveY(-5, duration));
+		mSequence.Join(messy.GetComponent<SpriteRenderer>().DOFade(0.1f, duration).SetEase(Ease.OutSine));
+		mSequence.Join(messy.DOLocalRotate(new Vector3(0, 0, 82), duration, RotateMode.Fast));
+		mSequence.AppendCallback (()=>{
 			DestroyImmediate(messy.gameObject, true);
 		});
 		// Allows at most one falling strand every 0.8 seconds.
-		Sequence delaySequence = DOTween.Sequence ();
-		delaySequence.AppendInterval (0.8f);
-		delaySequence.AppendCallback (()=>{
+		Sequence mseqDelay = DOTween.Sequence ();
+		mseqDelay.AppendInterval (0.8f);
+		mseqDelay.AppendCallback (()=>{
 			_canFallMessy = true;
 		});
 	}

@@ -55,24 +55,24 @@ public class ToolPimple : BaseTriggerPopupTool {
 		_hand1.enabled = false;
 		_hand2.enabled = false;
 		float duration = 1f;
-		Sequence sequence = DOTween.Sequence ();
-		sequence.Append (_mask.DOLocalMove(maskPosition, duration));
-		sequence.Join (_mask.DOScale (maskScale, duration));
-		sequence.Join (_model.DOLocalMove(modelPosition, duration));
-		sequence.Join (_model.DOScale (modelScale, duration));
-		sequence.AppendInterval (0.1f);
+		Sequence mSequence = DOTween.Sequence ();
+		mSequence.Append (_mask.DOLocalMove(maskPosition, duration));
+		mSequence.Join (_mask.DOScale (maskScale, duration));
+		mSequence.Join (_model.DOLocalMove(modelPosition, duration));
+		mSequence.Join (_model.DOScale (modelScale, duration));
+		mSequence.AppendInterval (0.1f);
 		// Switches the hand sprites 1, 2, 1 to play a short squeeze animation.
-		sequence.AppendCallback (()=>{
+		mSequence.AppendCallback (()=>{
 			_hand1.enabled = true;
 			_hand2.enabled = false;
 		});
-		sequence.AppendInterval (0.2f);
-		sequence.AppendCallback (()=>{
+		mSequence.AppendInterval (0.2f);
+		mSequence.AppendCallback (()=>{
 			_hand1.enabled = false;
 			_hand2.enabled = true;
 		});
-		sequence.AppendInterval (0.2f);
-		sequence.AppendCallback (()=>{
+		mSequence.AppendInterval (0.2f);
+		mSequence.AppendCallback (()=>{
 			_hand1.enabled = true;
 			_hand2.enabled = false;
 		});
@@ -85,17 +85,17 @@ public class ToolPimple : BaseTriggerPopupTool {
 	private void ActionClose(bool isDone)
 	{
 		float duration = 0.5f;
-		Sequence sequence = DOTween.Sequence ();
-		sequence.AppendCallback (()=>{
+		Sequence mSequence = DOTween.Sequence ();
+		mSequence.AppendCallback (()=>{
 			_hand1.enabled = false;
 			_hand2.enabled = false;
 			_mask.localPosition = _markMaskPos;
 			_mask.localScale = _markMaskScale;
 			_amplifier.SetActive (false);
 		});
-		sequence.Append (_model.DOLocalMove(_markModelPos, duration));
-		sequence.Join (_model.DOScale (_markModelScale, duration));
-		sequence.AppendCallback (()=>{
+		mSequence.Append (_model.DOLocalMove(_markModelPos, duration));
+		mSequence.Join (_model.DOScale (_markModelScale, duration));
+		mSequence.AppendCallback (()=>{
 			if(isDone)
 			{
 				AudioManager.Instance.PlaySoundEffect(_voAllDone, 1f, 0);
@@ -117,23 +117,23 @@ public class ToolPimple : BaseTriggerPopupTool {
 		AudioManager.Instance.PlaySoundEffect (_effectPimplePop, 1f, 0);
 		AudioManager.Instance.PlaySoundEffect (_voPimplePop, 1f, 0);
 		float duration = 0.5f;
-		Sequence sequence = DOTween.Sequence ();
-		sequence.AppendInterval (0.1f);
-		sequence.AppendCallback (()=>{
+		Sequence mSequence = DOTween.Sequence ();
+		mSequence.AppendInterval (0.1f);
+		mSequence.AppendCallback (()=>{
 			_hand1.enabled = false;
 			_hand2.enabled = true;
 			_split.enabled = true;
 		});
-		sequence.Append (_split.transform.DOScale (0f, 0.2f).From ().SetEase(Ease.OutBack));
-		sequence.Append (_split.DOFade (0f, 0.2f));
-		sequence.AppendCallback (()=>{
+		mSequence.Append (_split.transform.DOScale (0f, 0.2f).From ().SetEase(Ease.OutBack));
+		mSequence.Append (_split.DOFade (0f, 0.2f));
+		mSequence.AppendCallback (()=>{
 			Color color = _split.color;
 			// Alpha is set back to 1 so the shared split sprite is fully visible the next time it
 			// is used.
 			_split.color = new Color (color.r, color.g, color.b, 1f);
 			_split.enabled = false;
 		});
-		sequence.AppendCallback (()=>{
+		mSequence.AppendCallback (()=>{
 			// The popped pimple is destroyed, so the same pimple cannot be opened again.
 			DestroyImmediate(_collider.gameObject, true);
 			_collider = null;

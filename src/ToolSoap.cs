@@ -33,9 +33,9 @@ public class ToolSoap : MonoBehaviour {
 	/// </summary>
 	public void UpdateTool()
 	{
-		Sequence sequence = DOTween.Sequence ();
-		sequence.AppendInterval (0.5f);
-		sequence.AppendCallback (()=>{
+		Sequence mSequence = DOTween.Sequence ();
+		mSequence.AppendInterval (0.5f);
+		mSequence.AppendCallback (()=>{
 			if (_isBubbleFillDone) {
 				_toolFoam.gameObject.SetActive (false);
 				_toolMop.gameObject.SetActive (true);
