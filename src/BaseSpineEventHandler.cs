@@ -116,18 +116,18 @@ public class BaseSpineEventHandler : MonoBehaviour {
 	/// Runs inside Spine's event dispatch. It only records the match, and Update does the playing.
 	/// </summary>
 	protected virtual void HandleEvent(Spine.TrackEntry trackEntry, Spine.Event e) {
-		for (int a = 0; a < _arrayEventName.Length; a++) {
-			string eventName = _arrayEventName [a];
+		for (int i = 0; i < _arrayEventName.Length; i++) {
+			string eventName = _arrayEventName [i];
 			if (string.IsNullOrEmpty (eventName)) {
 				continue;
 			}
 			if (eventName != e.Data.Name) {
 				continue;
 			}
-			if (a >= _arrayVO.Length) {
+			if (i >= _arrayVO.Length) {
 				continue;
 			}
-			AudioClip audioClip = _arrayVO [a];
+			AudioClip audioClip = _arrayVO [i];
 			if (null == audioClip) {
 				continue;
 			}

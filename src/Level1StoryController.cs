@@ -156,7 +156,7 @@ public class Level1StoryController : MonoBehaviour
 		sequence.Append(_block.DOFade(0f, 0.8f));
 		sequence.AppendCallback(delegate
 		{
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 			if (_comicCallback != null)
 			{
 				_comicCallback();
@@ -168,13 +168,13 @@ public class Level1StoryController : MonoBehaviour
 	{
 		// The lookup is by name because SkipComic may already have destroyed the comic. PlayEnding
 		// can also run without the comic ever having played.
-		if (base.transform.Find("Comic"))
+		if (transform.Find("Comic"))
 		{
-			base.transform.Find("Comic").gameObject.SetActive(false);
+			transform.Find("Comic").gameObject.SetActive(false);
 		}
-		(_ending).gameObject.SetActive(true);
-		(_modelTalk).gameObject.SetActive(true);
-		(_modelTalk).localScale = Vector3.zero;
+		_ending.gameObject.SetActive(true);
+		_modelTalk.gameObject.SetActive(true);
+		_modelTalk.localScale = Vector3.zero;
 		Sequence sequence = DOTween.Sequence();
 		// Moves the model in local units on the canvas. 300 is its resting spot for the voice
 		// line.

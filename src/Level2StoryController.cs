@@ -62,7 +62,7 @@ public class Level2StoryController : MonoBehaviour
         _viewOnStreet.GetComponent<RectTransform>().anchoredPosition = new Vector2(297f, 0f);
 
         // Duration in seconds of each half of the white fade.
-        var intense = 0.8f;
+        var fadeDuration = 0.8f;
 
         _block.enabled = true;
         _block.color = new Color(1f, 1f, 1f, 0.0f);
@@ -96,15 +96,15 @@ public class Level2StoryController : MonoBehaviour
             }
         );
         mySequence.AppendInterval(2f);
-        mySequence.Append(_block.DOFade(1.0f, intense));
+        mySequence.Append(_block.DOFade(1.0f, fadeDuration));
         mySequence.AppendCallback(delegate ()
             {
                 // The street view is destroyed while the screen is fully white, so the change
                 // cannot be seen.
-                DestroyImmediate(_viewOnStreet.gameObject, true);
+                DestroyImmediate(_viewOnStreet, true);
             }
         );
-        mySequence.Append(_block.DOFade(0.0f, intense));
+        mySequence.Append(_block.DOFade(0.0f, fadeDuration));
         mySequence.AppendCallback(delegate ()
             {
                 if (null != callback)
@@ -271,7 +271,7 @@ public class Level2StoryController : MonoBehaviour
             mySequence.Append(_block.DOFade(1.0f, 0.8f));
             mySequence.AppendCallback(delegate ()
                 {
-                    DestroyImmediate(_viewInHouse.gameObject, true);
+                    DestroyImmediate(_viewInHouse, true);
                 }
             );
             mySequence.Append(_block.DOFade(0.0f, 0.8f));
@@ -340,13 +340,13 @@ public class Level2StoryController : MonoBehaviour
 
     public void NextStep()
     {
-        var spineEvent = _houseModel.GetComponent<SkeletonGraphicEventHandler>();
+        var eventHandler = _houseModel.GetComponent<SkeletonGraphicEventHandler>();
         // Taps count only while the Spine animation is paused on a bubble, so extra taps do
         // nothing.
-        if (!spineEvent.IsAnimPaused)
+        if (!eventHandler.IsAnimPaused)
         {
             return;
         }
-        spineEvent.ResumeAnim();
+        eventHandler.ResumeAnim();
     }
 }

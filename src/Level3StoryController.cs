@@ -597,8 +597,8 @@ public class Level3StoryController : MonoBehaviour {
         bg.SetParent(view);
         bg.SetParent(model);
 
-        Text textText = bg.Find("Text").GetComponent<Text>();
-        textText.text = text;
+        Text bubbleText = bg.Find("Text").GetComponent<Text>();
+        bubbleText.text = text;
 
         Sequence seq = DOTween.Sequence();
         seq.Append(bg.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBack));

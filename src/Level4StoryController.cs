@@ -60,13 +60,13 @@ public class Level4StoryController : MonoBehaviour
         // Character and background move together for 2 seconds, the Join making them run in
         // parallel rather than one after the other.
         mySequence.Append(_modelIntro.GetComponent<RectTransform>().DOAnchorPosX(-187, 2f));
-        mySequence.Join(_viewIntro.GetComponent<RectTransform>().DOAnchorPosX(-247, 2f));
+        mySequence.Join(_viewIntro.DOAnchorPosX(-247, 2f));
         mySequence.AppendCallback(() =>
         {
             // Clears track 0 so the looping walk animation stops when the movement ends.
             _modelIntro.AnimationState.SetEmptyAnimation(0, 0);
-            _viewIntro.GetComponent<RectTransform>().DOAnchorPos(new Vector2(-248, 0), 0.8f);
-            _viewIntro.GetComponent<RectTransform>().DOScale(0.764f, 0.8f);
+            _viewIntro.DOAnchorPos(new Vector2(-248, 0), 0.8f);
+            _viewIntro.DOScale(0.764f, 0.8f);
             AudioManager.Instance.PlaySoundEffect(_openMailBoxEffect);
         });
         // Steps through the door frames every 0.2s, enabling frame i and hiding frame i-1, so only
@@ -113,12 +113,12 @@ public class Level4StoryController : MonoBehaviour
     /// </summary>
     public void NextStep()
     {
-        SkeletonGraphicEventHandler sgeh = _modelIntro.GetComponent<SkeletonGraphicEventHandler>();
-        if (sgeh.IsAnimPaused == false)
+        SkeletonGraphicEventHandler eventHandler = _modelIntro.GetComponent<SkeletonGraphicEventHandler>();
+        if (eventHandler.IsAnimPaused == false)
         {
             return;
         }
-        sgeh.ResumeAnim();
+        eventHandler.ResumeAnim();
     }
 
     /// <summary>
@@ -230,17 +230,17 @@ public class Level4StoryController : MonoBehaviour
         {
             return;
         }
-        Image sp = tap.GetComponent<Image>();
-        sp.DOKill();
-        Color color = sp.color;
-        sp.color = new Color(color.r, color.g, color.b, 1.0f);
-        sp.enabled = isShow;
+        Image tapImage = tap.GetComponent<Image>();
+        tapImage.DOKill();
+        Color color = tapImage.color;
+        tapImage.color = new Color(color.r, color.g, color.b, 1.0f);
+        tapImage.enabled = isShow;
         if (false == isShow)
         {
             return;
         }
         // Loops forever between opaque and clear, 3s each way, until the next call kills it.
-        sp.DOFade(0, 3.0f).SetLoops(-1, LoopType.Yoyo);
+        tapImage.DOFade(0, 3.0f).SetLoops(-1, LoopType.Yoyo);
     }
 
     /// <summary>

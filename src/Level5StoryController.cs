@@ -111,7 +111,7 @@ public class Level5StoryController : MonoBehaviour
     public void PlayIntro(CallbackType.CallbackV callback)
     {
         Init();
-        _viewIntro.GetComponent<RectTransform>().anchoredPosition = new Vector2(7.2f, 19.5f);
+        _viewIntro.anchoredPosition = new Vector2(7.2f, 19.5f);
 
         Sequence mySequence = DOTween.Sequence();
 
@@ -143,7 +143,7 @@ public class Level5StoryController : MonoBehaviour
     {
         Init();
         _endingCallback = callback;
-        _viewEnding.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, 0f);
+        _viewEnding.anchoredPosition = new Vector2(0f, 0f);
 
         Sequence mySequence = DOTween.Sequence();
 
@@ -195,10 +195,10 @@ public class Level5StoryController : MonoBehaviour
 
             _endingModel.AnimationState.SetAnimation(0, "lv5_14", false).Complete += (trackEntry)=>
             {
-                Sequence mySequence2 = DOTween.Sequence();
+                Sequence hideSequence = DOTween.Sequence();
                 // Leaves the talk bubble up 0.6 s after "lv5_14" ends before it shrinks.
-                mySequence2.AppendInterval(0.6f);
-                mySequence2.AppendCallback(()=>
+                hideSequence.AppendInterval(0.6f);
+                hideSequence.AppendCallback(()=>
                 {
                     HideText(_endingTalk);
                     _endingModel.GetComponent<RectTransform>().DOAnchorPosX(-1127, 0.5f).OnComplete(() =>

@@ -184,7 +184,7 @@ public class Level6StoryController : MonoBehaviour
         _viewRoad.anchoredPosition = Vector2.zero;
         EnableTap();
         _playRoadCallback = callback;
-        _viewRoad.GetComponent<RectTransform>().anchoredPosition = new Vector2(0F, 0F);
+        _viewRoad.anchoredPosition = new Vector2(0F, 0F);
         _bgChange.color = new Color(0, 0, 0, 0);
         _talkLeft.gameObject.SetActive(true);
         _talkRight.gameObject.SetActive(true);
@@ -212,15 +212,15 @@ public class Level6StoryController : MonoBehaviour
     {
         _effectRoadID = AudioManager.Instance.PlayMusic(_effectRoad, 1f, true, false);
 
-        var child = _modelRoad.GetComponent<RectTransform>();
-        child.anchoredPosition = new Vector2(-235F, -241F);
-        child.localScale = new Vector3(0.65f, 0.65f, 1f);
+        var modelRect = _modelRoad.GetComponent<RectTransform>();
+        modelRect.anchoredPosition = new Vector2(-235F, -241F);
+        modelRect.localScale = new Vector3(0.65f, 0.65f, 1f);
         
         _bgRunning.GetComponent<RectTransform>().DOAnchorPosX(-400, 3.5f, false);
 
         // Complete fires when the running clip ends. Road_2 is started inside the fade, while the
         // screen is black, so the background swap stays hidden.
-        _modelRoad.AnimationState.SetAnimation(0, "lv6_1running", false).Complete += (trackEntry1) => 
+        _modelRoad.AnimationState.SetAnimation(0, "lv6_1running", false).Complete += (trackEntry) => 
         {
             var seq = DOTween.Sequence();
             seq.Append(_bgChange.DOFade(1f, 0.5f));
@@ -240,13 +240,13 @@ public class Level6StoryController : MonoBehaviour
     /// </summary>
     private void Road_2()
     {
-        var child = _modelRoad.GetComponent<RectTransform>();
-        child.anchoredPosition = new Vector2(-533F, -784F);
-        child.localScale = new Vector3(1.2F, 1.2F, 1F);
+        var modelRect = _modelRoad.GetComponent<RectTransform>();
+        modelRect.anchoredPosition = new Vector2(-533F, -784F);
+        modelRect.localScale = new Vector3(1.2F, 1.2F, 1F);
 
         AudioManager.Instance.PlaySoundEffect(_effectBell, 1.0f, 0f);
         
-        _modelRoad.AnimationState.SetAnimation(0, "lv6_2", false).Complete += (trackEntry2) =>
+        _modelRoad.AnimationState.SetAnimation(0, "lv6_2", false).Complete += (trackEntry) =>
         {
         };
     }
@@ -258,7 +258,7 @@ public class Level6StoryController : MonoBehaviour
     {
         AudioManager.Instance.StopMusicByGUID(_effectRoadID);
         _effectMallID = AudioManager.Instance.PlayMusic(_effectMall, 1f, true, false);
-        _modelRoad.AnimationState.SetAnimation(0, "lv6_3", false).Complete += (trackEntry3) =>
+        _modelRoad.AnimationState.SetAnimation(0, "lv6_3", false).Complete += (trackEntry) =>
         {
         };
     }
@@ -268,7 +268,7 @@ public class Level6StoryController : MonoBehaviour
     /// </summary>
     private void Road_4()
     {
-        _modelRoad.AnimationState.SetAnimation(0, "lv6_3song_hua_time", false).Complete += (trackEntry3) =>
+        _modelRoad.AnimationState.SetAnimation(0, "lv6_3song_hua_time", false).Complete += (trackEntry) =>
         {
         };
     }
@@ -389,8 +389,8 @@ public class Level6StoryController : MonoBehaviour
         bg.DOKill(false);
         bg.localScale = Vector3.zero;
         var parent = bg.parent.GetComponent<RectTransform>();
-        var parent2 = bg.parent.parent.GetComponent<RectTransform>();
-        bg.SetParent(parent2);
+        var grandparent = bg.parent.parent.GetComponent<RectTransform>();
+        bg.SetParent(grandparent);
         bg.SetParent(parent);
         var textTarget = bg.Find("Text").GetComponent<Text>();
         textTarget.text = text;
@@ -401,12 +401,12 @@ public class Level6StoryController : MonoBehaviour
 
     private void ShowTapTip(RectTransform talk, bool isShow)
     {
-        var target = talk.Find("Tap");
-        if(null == target)
+        var tap = talk.Find("Tap");
+        if(null == tap)
         {
             return;
         }
-        var image = target.GetComponent<Image>();
+        var image = tap.GetComponent<Image>();
         image.DOKill(false);
         var color = image.color;
         image.color = new Color(color.r, color.g, color.b, 1f);
@@ -468,7 +468,7 @@ public class Level6StoryController : MonoBehaviour
     public void ShowPuzzleGame()
     {
         string designPanelName = "Level6FlowerDesignCanvas";
-        Level6FlowerController flowerDesign = Instantiate<Level6FlowerController>(Resources.Load<Level6FlowerController>("Level6/DesignRose/" + designPanelName)).GetComponent<Level6FlowerController>();
+        Level6FlowerController flowerDesign = Instantiate<Level6FlowerController>(Resources.Load<Level6FlowerController>("Level6/DesignRose/" + designPanelName));
         flowerDesign.gameObject.name = designPanelName;
         flowerDesign.CloseCallback = new CallbackType.CallbackB(BagClose);
     }

@@ -70,7 +70,7 @@ public class Level8StoryController : MonoBehaviour
         {
             // When the "lv8_1" animation completes, the dark background is shown and the newspaper
             // sequence starts.
-            _modelStart.AnimationState.SetAnimation(0, "lv8_1", false).Complete += (trackEntry1) =>
+            _modelStart.AnimationState.SetAnimation(0, "lv8_1", false).Complete += (trackEntry) =>
             {
                 _startDarkBg.enabled = true;
                 PlayPic(() =>

@@ -124,7 +124,7 @@ public class OpeningStoryStoryController : MonoBehaviour {
 	
 	private void PlayComic3() {
 		
-		float cheerTime = _effectApplause.length;
+		float applauseTime = _effectApplause.length;
 		
 		_currentComicIndex = 3;
 		
@@ -152,7 +152,7 @@ public class OpeningStoryStoryController : MonoBehaviour {
 		});
 		
 		// wait cheer
-		mySequence.AppendInterval(cheerTime);
+		mySequence.AppendInterval(applauseTime);
 		
 		// end
 		mySequence.AppendCallback(()=>{
