@@ -124,7 +124,7 @@ public class OpeningStoryStoryController : MonoBehaviour {
 	
 	private void PlayComic3() {
 		
-		float applauseTime = _effectApplause.length;
+		float cheerTime = _effectApplause.length;
 		
 		_currentComicIndex = 3;
 		
@@ -152,7 +152,7 @@ public class OpeningStoryStoryController : MonoBehaviour {
 		});
 		
 		// wait cheer
-		mySequence.AppendInterval(applauseTime);
+		mySequence.AppendInterval(cheerTime);
 		
 		// end
 		mySequence.AppendCallback(()=>{
