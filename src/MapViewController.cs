@@ -64,7 +64,7 @@ public class MapViewController : MonoBehaviour {
 		Transform spot = _listSpot[_roleStandingEntry];
 		float posX = spot.localPosition.x + _offsetRoleToSpot.x;
 		float posY = spot.localPosition.y + _offsetRoleToSpot.y;
-		_role.transform.localPosition = new Vector3(posX, posY, 0);
+		_role.localPosition = new Vector3(posX, posY, 0);
 		
 		// Hidden here and shown later by ShowAllSpot so it can animate in.
 		_role.gameObject.SetActive(false);
@@ -162,7 +162,7 @@ public class MapViewController : MonoBehaviour {
 				float posX = spotItem.localPosition.x + _offsetRoleToSpot.x;
 				float posY = spotItem.localPosition.y + _offsetRoleToSpot.y;
 				
-				mySequence.Append(_role.transform.DOLocalMove(new Vector3(posX, posY, posZ), moveTime).SetEase(Ease.Linear));
+				mySequence.Append(_role.DOLocalMove(new Vector3(posX, posY, posZ), moveTime).SetEase(Ease.Linear));
 				
 			}
 		} else if (_roleStandingEntry < spotIndex) {
@@ -173,7 +173,7 @@ public class MapViewController : MonoBehaviour {
 				float posX = spotItem.localPosition.x + _offsetRoleToSpot.x;
 				float posY = spotItem.localPosition.y + _offsetRoleToSpot.y;
 				
-				mySequence.Append(_role.transform.DOLocalMove(new Vector3(posX, posY, posZ), moveTime).SetEase(Ease.Linear));
+				mySequence.Append(_role.DOLocalMove(new Vector3(posX, posY, posZ), moveTime).SetEase(Ease.Linear));
 			}
 		}
 		

@@ -83,8 +83,8 @@ public class SceneHomeManager : GameSceneManager
 
     protected override void ToNextScene()
     {
-        Loading _loading = Instantiate<Loading>(Resources.Load<Loading>("LoadingCustom"));
-        _loading._nextSceneName = "SceneOpeningStory";
+        Loading loading = Instantiate<Loading>(Resources.Load<Loading>("LoadingCustom"));
+        loading._nextSceneName = "SceneOpeningStory";
     }
 
 

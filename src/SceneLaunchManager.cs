@@ -20,7 +20,7 @@ public class SceneLaunchManager : GameSceneManager
         // Delays the loading instantiation by a frame so the current scene finishes its first
         // frame.
         yield return new WaitForEndOfFrame();
-        Loading _loading = Instantiate<Loading>(Resources.Load<Loading>("LoadingDefault"));
-        _loading._nextSceneName = "SceneHome";
+        Loading loading = Instantiate<Loading>(Resources.Load<Loading>("LoadingDefault"));
+        loading._nextSceneName = "SceneHome";
     }
 }

@@ -48,16 +48,16 @@ public class SceneLevel1Manager : GameSceneManager
 	protected override void Init()
 	{
 		this.CheckHideShop();
-		this._canvasController.SetUIBtnShow(false);
-		this._canvasController.Init();
+		_canvasController.SetUIBtnShow(false);
+		_canvasController.Init();
 	}
 
 	protected override void OnLoadingRemoved()
 	{
 		bool glanceEntry = false;
-		this.EnterModule(GameManager.ScreenName("noncore_level1"), glanceEntry);
+		EnterModule(GameManager.ScreenName("noncore_level1"), glanceEntry);
 		GameManager.Instance.ShowAdBannerRect(this._canvasController.GetComponent<Canvas>());
-		base.StartCoroutine(this.StartGame());
+		StartCoroutine(StartGame());
 	}
 
 	/// <summary>
@@ -67,52 +67,51 @@ public class SceneLevel1Manager : GameSceneManager
 	public IEnumerator StartGame()
 	{
 		yield return new WaitForEndOfFrame();
-		if (this._startStep == SceneLevel1Manager.START_STEP.COMIC)
+		if (_startStep == START_STEP.COMIC)
 		{
-			this._storyController.PlayComic(delegate
+			_storyController.PlayComic(delegate
 			{
-				this._viewController.ModelWalkIn(1f, delegate
+				_viewController.ModelWalkIn(1f, delegate
 				{
-					this._canvasController.SetUIBtnShow(true);
-					this._canvasController.ShowClothBench();
+					_canvasController.SetUIBtnShow(true);
+					_canvasController.ShowClothBench();
 				});
 			});
 			yield return 0;
 		}
-		if (this._startStep == SceneLevel1Manager.START_STEP.CHANGE_CLOTH)
+		if (_startStep == START_STEP.CHANGE_CLOTH)
 		{
-			this._storyController.gameObject.SetActive(false);
-			this._viewController.ModelWalkIn(1f, delegate
+			_storyController.gameObject.SetActive(false);
+			_viewController.ModelWalkIn(1f, delegate
 			{
-				this._canvasController.SetUIBtnShow(true);
-				this._canvasController.ShowClothBench();
+				_canvasController.SetUIBtnShow(true);
+				_canvasController.ShowClothBench();
 			});
 			yield return 0;
 		}
-		if (this._startStep == SceneLevel1Manager.START_STEP.MAKEUP)
+		if (_startStep == START_STEP.MAKEUP)
 		{
 			// Entering at MAKEUP marks the first mission done and puts on work clothes directly,
 			// as if the drag had happened.
-			this._missionController._currentMissionDone = 1;
-			this._storyController.gameObject.SetActive(false);
-			this._canvasController.SetUIBtnShow(true);
-			this._viewController.ModelWalkIn(0.1f, delegate
+			_missionController._currentMissionDone = 1;
+			_storyController.gameObject.SetActive(false);
+			_canvasController.SetUIBtnShow(true);
+			_viewController.ModelWalkIn(0.1f, delegate
 			{
-				this._canvasController.ShowMakeupBench();
-				this._viewController.ChangeWorkCloth();
-				this._viewController.ChangeModelHalf(true);
+				_canvasController.ShowMakeupBench();
+				_viewController.ChangeWorkCloth();
+				_viewController.ChangeModelHalf(true);
 			});
 			yield return 0;
 		}
-		if (this._startStep == SceneLevel1Manager.START_STEP.ENDING)
+		if (_startStep == START_STEP.ENDING)
 		{
-			this._storyController.PlayEnding(delegate
+			_storyController.PlayEnding(delegate
 			{
-				this.ShowReward();
+				ShowReward();
 			});
 			yield return 0;
 		}
-		yield break;
 	}
 
 	public void OnAllMissionDone()
@@ -121,21 +120,21 @@ public class SceneLevel1Manager : GameSceneManager
 		// keeps the pass.
 		GameManager.Instance.PassLevelIndex = 1;
 		GameManager.Instance.CurrentLevelIndex = 2;
-		this._canvasController.SetUIBtnShow(false);
-		this._canvasController.SetShowBench(false);
-		this._viewController.ModelWalkOut(1.2f, delegate
+		_canvasController.SetUIBtnShow(false);
+		_canvasController.SetShowBench(false);
+		_viewController.ModelWalkOut(1.2f, delegate
 		{
-			this._storyController.gameObject.SetActive(true);
-			this._storyController.PlayEnding(delegate
+			_storyController.gameObject.SetActive(true);
+			_storyController.PlayEnding(delegate
 			{
-				this.ShowReward();
+				ShowReward();
 			});
 		});
 	}
 
 	public void ShowReward()
 	{
-		UnityEngine.Object.Instantiate<GameObject>(this._prefabRewardCanvas).GetComponent<RewardCanvasController>();
+		UnityEngine.Object.Instantiate<GameObject>(_prefabRewardCanvas).GetComponent<RewardCanvasController>();
 	}
 
 	private void CheckHideShop()

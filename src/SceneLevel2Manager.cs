@@ -104,7 +104,7 @@ public class SceneLevel2Manager : GameSceneManager {
 	}
 
 	public void ShowReward () {
-		GameObject t_rewardObj = (GameObject)Instantiate (_prefabRewardCanvas);
+		GameObject t_rewardObj = Instantiate (_prefabRewardCanvas);
 		RewardCanvasController t_rewardCanvasController = t_rewardObj.GetComponent<RewardCanvasController> ();
 	}
 

@@ -49,8 +49,8 @@ public class SceneLevel3Manager : GameSceneManager
     protected override void OnLoadingRemoved()
     {
         //statistical
-        bool isRestart = false;
-        EnterModule(GameManager.ScreenName("noncore_level3"), isRestart);
+        bool showInterstitial = false;
+        EnterModule(GameManager.ScreenName("noncore_level3"), showInterstitial);
 
         //添加banner位置
         GameManager.Instance.ShowAdBannerRect(_canvasController.GetComponent<Canvas>());

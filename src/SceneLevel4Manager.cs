@@ -44,8 +44,8 @@ public class SceneLevel4Manager : GameSceneManager
 
     protected override void OnLoadingRemoved()
     {
-        bool isLandaspe = false;
-        EnterModule(GameManager.ScreenName("noncore_level4"), isLandaspe);
+        bool showInterstitial = false;
+        EnterModule(GameManager.ScreenName("noncore_level4"), showInterstitial);
         GameManager.Instance.ShowAdBannerRect(_canvasController.GetComponent<Canvas>());
 
         // A level not unlocked by video shows the lock and the mini shop; the game starts only

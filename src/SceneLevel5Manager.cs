@@ -41,8 +41,8 @@ public class SceneLevel5Manager : GameSceneManager
 
     protected override void OnLoadingRemoved()
     {
-        bool isFirst =  false;
-        EnterModule(GameManager.ScreenName("noncore_level5"), isFirst);
+        bool showInterstitial =  false;
+        EnterModule(GameManager.ScreenName("noncore_level5"), showInterstitial);
         
         GameManager.Instance.ShowAdBannerRect(_canvasController.GetComponent<Canvas>());
 
@@ -194,7 +194,7 @@ public class SceneLevel5Manager : GameSceneManager
 
     public void ShowReward()
     {
-        GameObject rewardGO = Instantiate(_prefabRewardCanvas) as GameObject;
+        GameObject rewardGO = Instantiate(_prefabRewardCanvas);
         RewardCanvasController rewardController = rewardGO.GetComponent<RewardCanvasController>();
     }
 

@@ -97,8 +97,8 @@ public class SceneLevel7Manager : GameSceneManager
 
     public void ShowReward()
     {
-        var pref = Instantiate(_prefabRewardCanvas);
-        RewardCanvasController reward = pref.GetComponent<RewardCanvasController>();
+        var rewardObj = Instantiate(_prefabRewardCanvas);
+        RewardCanvasController reward = rewardObj.GetComponent<RewardCanvasController>();
     }
 
 #region block shop

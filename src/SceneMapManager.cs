@@ -70,8 +70,8 @@ public class SceneMapManager : GameSceneManager {
 		}
 	}
 	protected override void OnLoadingRemoved() {
-		bool needOpenSound = false;
-		EnterModule(GameManager.ScreenName("map"), needOpenSound);
+		bool showInterstitial = false;
+		EnterModule(GameManager.ScreenName("map"), showInterstitial);
 		
 		GameManager.Instance.ShowAdBannerRect(_canvasController.GetComponent<Canvas>());
 		
@@ -133,29 +133,29 @@ public class SceneMapManager : GameSceneManager {
 		yield return new WaitForSeconds(1f);
 		GameManager.IsFromMap = true;
 		if (entryType == MAP_ENTRY_TYPE.LEVEL_1) {
-			Loading nextLoadingPrefab = Instantiate(Resources.Load<Loading>("LoadingCustom")) as Loading;
-			nextLoadingPrefab._nextSceneName = "SceneLevel1";
+			Loading loading = Instantiate(Resources.Load<Loading>("LoadingCustom"));
+			loading._nextSceneName = "SceneLevel1";
 		} else if (entryType == MAP_ENTRY_TYPE.LEVEL_2) {
-			Loading nextLoadingPrefab = Instantiate(Resources.Load<Loading>("LoadingCustom")) as Loading;
-			nextLoadingPrefab._nextSceneName = "SceneLevel2";
+			Loading loading = Instantiate(Resources.Load<Loading>("LoadingCustom"));
+			loading._nextSceneName = "SceneLevel2";
 		} else if (entryType == MAP_ENTRY_TYPE.LEVEL_3) {
-			Loading nextLoadingPrefab = Instantiate(Resources.Load<Loading>("LoadingCustom")) as Loading;
-			nextLoadingPrefab._nextSceneName = "SceneLevel3";
+			Loading loading = Instantiate(Resources.Load<Loading>("LoadingCustom"));
+			loading._nextSceneName = "SceneLevel3";
 		} else if (entryType == MAP_ENTRY_TYPE.LEVEL_4) {
-			Loading nextLoadingPrefab = Instantiate(Resources.Load<Loading>("LoadingCustom")) as Loading;
-			nextLoadingPrefab._nextSceneName = "SceneLevel4";
+			Loading loading = Instantiate(Resources.Load<Loading>("LoadingCustom"));
+			loading._nextSceneName = "SceneLevel4";
 		} else if (entryType == MAP_ENTRY_TYPE.LEVEL_5) {
-			Loading nextLoadingPrefab = Instantiate(Resources.Load<Loading>("LoadingCustom")) as Loading;
-			nextLoadingPrefab._nextSceneName = "SceneLevel5";
+			Loading loading = Instantiate(Resources.Load<Loading>("LoadingCustom"));
+			loading._nextSceneName = "SceneLevel5";
 		} else if (entryType == MAP_ENTRY_TYPE.LEVEL_6) {
-			Loading nextLoadingPrefab = Instantiate(Resources.Load<Loading>("LoadingCustom")) as Loading;
-			nextLoadingPrefab._nextSceneName = "SceneLevel6";
+			Loading loading = Instantiate(Resources.Load<Loading>("LoadingCustom"));
+			loading._nextSceneName = "SceneLevel6";
 		} else if (entryType == MAP_ENTRY_TYPE.LEVEL_7) {
-			Loading nextLoadingPrefab = Instantiate(Resources.Load<Loading>("LoadingCustom")) as Loading;
-			nextLoadingPrefab._nextSceneName = "SceneLevel7";
+			Loading loading = Instantiate(Resources.Load<Loading>("LoadingCustom"));
+			loading._nextSceneName = "SceneLevel7";
 		} else if (entryType == MAP_ENTRY_TYPE.LEVEL_8) {
-			Loading nextLoadingPrefab = Instantiate(Resources.Load<Loading>("LoadingCustom")) as Loading;
-			nextLoadingPrefab._nextSceneName = "SceneLevel8";
+			Loading loading = Instantiate(Resources.Load<Loading>("LoadingCustom"));
+			loading._nextSceneName = "SceneLevel8";
 		} else if (entryType == MAP_ENTRY_TYPE.SHOP) {
 			ShowShop();
 			HideBlockView();
@@ -220,19 +220,19 @@ public class SceneMapManager : GameSceneManager {
 			// are plus or minus 1.92 by 2.56.
 			float remain = scale - 1f;
 			Vector2 bgSize = new Vector2(768 , 1024);
-			float mirrorX = bgSize.x / 100f / 2 * remain;
-			float mirrorY = bgSize.y / 100f / 2 * remain;
-			if (newX > mirrorX) {
-				newX = mirrorX;
+			float limitX = bgSize.x / 100f / 2 * remain;
+			float limitY = bgSize.y / 100f / 2 * remain;
+			if (newX > limitX) {
+				newX = limitX;
 			}
-			if (newX < -mirrorX) {
-				newX = -mirrorX;
+			if (newX < -limitX) {
+				newX = -limitX;
 			}
-			if (newY > mirrorY) {
-				newY = mirrorY;
+			if (newY > limitY) {
+				newY = limitY;
 			}
-			if (newY < -mirrorY) {
-				newY = -mirrorY;
+			if (newY < -limitY) {
+				newY = -limitY;
 			}
 		}
 		

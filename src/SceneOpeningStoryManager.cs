@@ -20,8 +20,8 @@ public class SceneOpeningStoryManager : GameSceneManager {
 	}
 	
 	protected override void OnLoadingRemoved() {
-		bool needOpenSound = false;
-		EnterModule(GameManager.ScreenName("noncore_story"), needOpenSound);
+		bool showInterstitial = false;
+		EnterModule(GameManager.ScreenName("noncore_story"), showInterstitial);
 		
 		// Show banner when showReward
 		GameManager.Instance.ShowAdBannerRect(_storyController.GetComponent<Canvas>());
@@ -44,7 +44,7 @@ public class SceneOpeningStoryManager : GameSceneManager {
 	}
 	
 	protected override void ToNextScene() {
-		Loading nextLoadingPrefab = Instantiate(Resources.Load<Loading>("LoadingCustom")) as Loading;
-		nextLoadingPrefab._nextSceneName = "SceneMap";
+		Loading loading = Instantiate(Resources.Load<Loading>("LoadingCustom"));
+		loading._nextSceneName = "SceneMap";
 	}
 }

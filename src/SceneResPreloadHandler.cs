@@ -34,19 +34,19 @@ public class SceneResPreloadHandler : MonoBehaviour {
 			// came back null.
 			bool isSuccess = true;
 			if (GetComponent<UnityEngine.UI.Image>()) {
-				UnityEngine.UI.Image m_image = GetComponent<UnityEngine.UI.Image>();
+				UnityEngine.UI.Image image = GetComponent<UnityEngine.UI.Image>();
 				if (null != obj.sprite) {
 					obj.cached = true;
-					m_image.sprite = obj.sprite;
+					image.sprite = obj.sprite;
 				} else {
 					Debug.Log("SceneResPreloadHandler DoPreloadRes sprite fail [" + obj.url + "]");
 				}
 			}
 			if (GetComponent<SpriteRenderer>()) {
-				SpriteRenderer m_sp = GetComponent<SpriteRenderer>();
+				SpriteRenderer spriteRenderer = GetComponent<SpriteRenderer>();
 				if (null != obj.sprite) {
 					obj.cached = true;
-					m_sp.sprite = obj.sprite;
+					spriteRenderer.sprite = obj.sprite;
 				} else {
 					Debug.Log("SceneResPreloadHandler DoPreloadRes sprite fail [" + obj.url + "]");
 				}
@@ -105,23 +105,23 @@ public class SceneResPreloadHandler : MonoBehaviour {
 		if (null == texture) {
 			return;
 		}
-		SkeletonDataAsset m_sdata = null;
+		SkeletonDataAsset skeletonData = null;
 		if (GetComponent<SkeletonGraphic> ()) {
-			m_sdata = GetComponent<SkeletonGraphic> ().SkeletonDataAsset;
+			skeletonData = GetComponent<SkeletonGraphic> ().SkeletonDataAsset;
 			GetComponent<SkeletonGraphic> ().SetAllDirty ();
 		} else if (GetComponent<SkeletonAnimation> ()) {
-			m_sdata = GetComponent<SkeletonAnimation> ().SkeletonDataAsset;
+			skeletonData = GetComponent<SkeletonAnimation> ().SkeletonDataAsset;
 		}
 
-		if (null == m_sdata) {
+		if (null == skeletonData) {
 			return;
 		}
 		// The current texture is backed up before being overwritten, and a reset clears the backup
 		// after restoring it.
 		if (!isReset) {
-			_spineBackupMainTexture = m_sdata.atlasAssets [0].materials [index].mainTexture;
+			_spineBackupMainTexture = skeletonData.atlasAssets [0].materials [index].mainTexture;
 		}
-		m_sdata.atlasAssets [0].materials [index].mainTexture = texture;
+		skeletonData.atlasAssets [0].materials [index].mainTexture = texture;
 		if (isReset) {
 			_spineBackupMainTexture = null;
 		}
@@ -131,21 +131,21 @@ public class SceneResPreloadHandler : MonoBehaviour {
 		if (null == texture) {
 			return;
 		}
-		SkeletonDataAsset m_sdata = null;
+		SkeletonDataAsset skeletonData = null;
 		if (GetComponent<SkeletonGraphic>()) {
-			m_sdata = GetComponent<SkeletonGraphic>().SkeletonDataAsset;
+			skeletonData = GetComponent<SkeletonGraphic>().SkeletonDataAsset;
 			GetComponent<SkeletonGraphic>().SetAllDirty ();
 		} else if (GetComponent<SkeletonAnimation>()) {
-			m_sdata = GetComponent<SkeletonAnimation>().SkeletonDataAsset;
+			skeletonData = GetComponent<SkeletonAnimation>().SkeletonDataAsset;
 		}
 
-		if (null == m_sdata) {
+		if (null == skeletonData) {
 			return;
 		}
 		if (!isReset) {
-			_spineBackupMainTexture = m_sdata.atlasAssets [0].materials [0].mainTexture;
+			_spineBackupMainTexture = skeletonData.atlasAssets [0].materials [0].mainTexture;
 		}
-		m_sdata.atlasAssets [0].materials [0].mainTexture = texture;
+		skeletonData.atlasAssets [0].materials [0].mainTexture = texture;
 		if (isReset) {
 			_spineBackupMainTexture = null;
 		}
