@@ -32,11 +32,11 @@ public class HomeCanvasController : BaseUICanvas
     public void PlayRoleAnim(CallbackType.CallbackV callback = null)
     {
         // Plays the one-shot animation, then switches to the looping one.
-        this._role.AnimationState.SetAnimation(0, "woshou", false).Complete += ((trackEntry_1) =>
+        this._role.AnimationState.SetAnimation(0, "woshou", false).Complete += ((oneShotEntry) =>
         {
             // On a looping track Complete fires at the end of every loop, so the callback runs
             // repeatedly, not once.
-            this._role.AnimationState.SetAnimation(0, "woshou2", true).Complete += ((trackEntry_2) =>
+            this._role.AnimationState.SetAnimation(0, "woshou2", true).Complete += ((loopEntry) =>
             {
                 if (null != callback)
                 {
@@ -50,10 +50,10 @@ public class HomeCanvasController : BaseUICanvas
     {
         this._title.gameObject.SetActive(true);
 
-        Sequence _seq = DOTween.Sequence();
+        Sequence seq = DOTween.Sequence();
         // From() makes 186 the starting Y and tweens back to the authored position with a bounce.
-        _seq.Append(this._title.DOAnchorPosY(186.0F, 1.0F).From().SetEase(Ease.OutBack));
-        _seq.AppendCallback(() =>
+        seq.Append(this._title.DOAnchorPosY(186.0F, 1.0F).From().SetEase(Ease.OutBack));
+        seq.AppendCallback(() =>
         {
             if (null != callback)
             {
@@ -65,17 +65,17 @@ public class HomeCanvasController : BaseUICanvas
 
     public void PlayBtnPlayAnim(CallbackType.CallbackV callback = null)
     {
-        Sequence _seq = DOTween.Sequence();
+        Sequence seq = DOTween.Sequence();
         // Grows the button from the zero scale set in Init to full size.
-        _seq.Append(this._btnPlay.transform.DOScale(new Vector3(1.0F, 1.0F, 1.0F), 0.8F));
-        _seq.AppendCallback(() =>
+        seq.Append(this._btnPlay.transform.DOScale(new Vector3(1.0F, 1.0F, 1.0F), 0.8F));
+        seq.AppendCallback(() =>
         {
             // Snaps to a squashed scale and starts an endless squash-and-stretch; the callback
             // below runs right away, not after the loop.
             this._btnPlay.localScale = new Vector3(0.8F, 1.1F, 1.0F);
             this._btnPlay.DOScale(new Vector3(1.2F, 0.9F, 1.0F), 0.5F).SetLoops(-1, LoopType.Yoyo);
         });
-        _seq.AppendCallback(() =>
+        seq.AppendCallback(() =>
         {
             if (null != callback)
             {

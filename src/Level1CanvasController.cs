@@ -54,27 +54,27 @@ public class Level1CanvasController : BaseUICanvas
         _clothTool.SetActive(true);
 
         // The bench background is resized per bench: 200 high for clothes, 770 for makeup.
-        RectTransform _rt = _bench.Find("Background").GetComponent<RectTransform>();
-        Vector2 _size = _rt.sizeDelta;
-        _size.y = 200;
-        _rt.sizeDelta = _size;
+        RectTransform background = _bench.Find("Background").GetComponent<RectTransform>();
+        Vector2 size = background.sizeDelta;
+        size.y = 200;
+        background.sizeDelta = size;
 
         SetShowBench(true);
 
-        float _deltaX = -185.0F;
-        Sequence _seq = DOTween.Sequence();
+        float startX = -185.0F;
+        Sequence seq = DOTween.Sequence();
         // Tool items start 0.1 seconds before the bench bar finishes moving in.
-        _seq.AppendInterval(this._benchBarMoveTime - 0.1f);
+        seq.AppendInterval(this._benchBarMoveTime - 0.1f);
 
-        float _intervalDelay = this._benchBarItemMoveTime /2;
-        for (int _i = 0; _i < this._arrayClothTool.Length; _i++)
+        float intervalDelay = this._benchBarItemMoveTime /2;
+        for (int i = 0; i < this._arrayClothTool.Length; i++)
         {
-            RectTransform _toolItem = this._arrayClothTool[_i];
-            _toolItem.gameObject.SetActive(true);
+            RectTransform toolItem = this._arrayClothTool[i];
+            toolItem.gameObject.SetActive(true);
             AudioManager.Instance.PlaySoundEffect(ResPath.SFX_TOOL_ENTER, 1.0F, 0);
             // Joined tweens all share the same delay, so items slide in together rather than
             // staggered.
-            _seq.Join(_toolItem.DOAnchorPosX(_deltaX, this._benchBarItemMoveTime).From().SetEase(Ease.OutBack).SetDelay(_intervalDelay).OnStart(
+            seq.Join(toolItem.DOAnchorPosX(startX, this._benchBarItemMoveTime).From().SetEase(Ease.OutBack).SetDelay(intervalDelay).OnStart(
                 ()=>{
                     AudioManager.Instance.PlaySoundEffect(ResPath.SFX_TOOL_ENTER, 1.0F, 0);
                 }));
@@ -85,22 +85,22 @@ public class Level1CanvasController : BaseUICanvas
     {
         _makeupTool.SetActive(true);
 
-        RectTransform _rt = _bench.Find("Background").GetComponent<RectTransform>();
-        Vector2 _size = _rt.sizeDelta;
-        _size.y = 770;
-        _rt.sizeDelta = _size;
+        RectTransform background = _bench.Find("Background").GetComponent<RectTransform>();
+        Vector2 size = background.sizeDelta;
+        size.y = 770;
+        background.sizeDelta = size;
 
         SetShowBench(true);
 
-        float _deltaX = -185.0F;
-        Sequence _seq = DOTween.Sequence();
-        _seq.AppendInterval(this._benchBarMoveTime - 0.1f);
-        float _intervalDelay = this._benchBarItemMoveTime /2;
-        for (int _i = 0; _i < this._arrayMakeupTool.Length; _i++)
+        float startX = -185.0F;
+        Sequence seq = DOTween.Sequence();
+        seq.AppendInterval(this._benchBarMoveTime - 0.1f);
+        float intervalDelay = this._benchBarItemMoveTime /2;
+        for (int i = 0; i < this._arrayMakeupTool.Length; i++)
         {
-            RectTransform _toolItem = this._arrayMakeupTool[_i];
-            _toolItem.gameObject.SetActive(true);
-            _seq.Join(_toolItem.DOAnchorPosX(_deltaX, this._benchBarItemMoveTime).From().SetEase(Ease.OutBack).SetDelay(_intervalDelay).OnStart(
+            RectTransform toolItem = this._arrayMakeupTool[i];
+            toolItem.gameObject.SetActive(true);
+            seq.Join(toolItem.DOAnchorPosX(startX, this._benchBarItemMoveTime).From().SetEase(Ease.OutBack).SetDelay(intervalDelay).OnStart(
                 () =>
                 {
                     AudioManager.Instance.PlaySoundEffect(ResPath.SFX_TOOL_ENTER, 1.0F, 0);
@@ -109,7 +109,7 @@ public class Level1CanvasController : BaseUICanvas
         }
 
         // Paint textures are reset only after every makeup tool has finished entering.
-        _seq.AppendCallback(() =>
+        seq.AppendCallback(() =>
         {
             this.InitTool();
 
@@ -124,11 +124,11 @@ public class Level1CanvasController : BaseUICanvas
 
         // Each time the bench is shown or hidden, makeup tools already marked done get their done
         // mark.
-        for (int _i = 0; _i < this._arrayMakeupTool.Length; _i++)
+        for (int i = 0; i < this._arrayMakeupTool.Length; i++)
         {
-            RectTransform _toolItem = this._arrayMakeupTool[_i];
+            RectTransform toolItem = this._arrayMakeupTool[i];
 
-            this._missionController.CheckShowDoneMark(_toolItem.gameObject);
+            this._missionController.CheckShowDoneMark(toolItem.gameObject);
         }
     }
 
@@ -164,8 +164,8 @@ public class Level1CanvasController : BaseUICanvas
     {
         // The design panel is spawned fresh each time and told which view to put the finished lip
         // on.
-        Level1DesignCanvasController _designCanvasController = Instantiate<Level1DesignCanvasController>(Resources.Load<Level1DesignCanvasController>("Level1/Design/LipDesignCanvas")).GetComponent<Level1DesignCanvasController>();
-        _designCanvasController._target = this._viewCanvas;
+        Level1DesignCanvasController designCanvasController = Instantiate<Level1DesignCanvasController>(Resources.Load<Level1DesignCanvasController>("Level1/Design/LipDesignCanvas"));
+        designCanvasController._target = this._viewCanvas;
     }
 
 

@@ -86,35 +86,35 @@ public class Level1DesignCanvasController : BaseDesignPanel
 
     public void ChangePattern(int index)
     {
-        string _assetItem = string.Format(this._formatImgPattern, index);
-        ResManager.Instance.LoadAsset(new ResManager.Asset(_assetItem, ResManager.AssetType.Sprite), (ResManager.Asset obj) =>
+        string spriteUrl = string.Format(this._formatImgPattern, index);
+        ResManager.Instance.LoadAsset(new ResManager.Asset(spriteUrl, ResManager.AssetType.Sprite), (ResManager.Asset obj) =>
         {
             obj.cached = true;
-            string _patternItemName = "DesignPattern";
+            string patternItemName = "DesignPattern";
             // Only one pattern at a time: the old one, found by name, is destroyed before adding
             // the new one.
-            Transform _tfChild = this._mask.gameObject.transform.Find(_patternItemName);
-            if (null != _tfChild)
+            Transform oldPattern = this._mask.gameObject.transform.Find(patternItemName);
+            if (null != oldPattern)
             {
-                DestroyImmediate(_tfChild.gameObject, true);
+                DestroyImmediate(oldPattern.gameObject, true);
             }
 
-            GameObject _patternItem = Instantiate(this._patternItemPrefab) as GameObject;
-            _patternItem.name = _patternItemName;
+            GameObject patternItem = Instantiate(this._patternItemPrefab);
+            patternItem.name = patternItemName;
 
 
-            Transform _tf = _patternItem.transform;
+            Transform patternTf = patternItem.transform;
             // Prefab position and scale are reapplied after reparenting so they stay local values
             // under the mask.
-            Vector3 _pos = _tf.localPosition;
-            Vector3 _scale = _tf.localScale;
+            Vector3 pos = patternTf.localPosition;
+            Vector3 scale = patternTf.localScale;
 
-            _tf.SetParent(this._mask);
+            patternTf.SetParent(this._mask);
 
-            _patternItem.GetComponent<SpriteRenderer>().sprite = obj.sprite;
+            patternItem.GetComponent<SpriteRenderer>().sprite = obj.sprite;
 
-            _tf.localPosition = _pos;
-            _tf.localScale = _scale;
+            patternTf.localPosition = pos;
+            patternTf.localScale = scale;
 
             this.PlayChangeEffect();
         });
@@ -133,24 +133,24 @@ public class Level1DesignCanvasController : BaseDesignPanel
     public void AddDecoration(int index)
     {
 
-        string _assetItem = string.Format(this._formatImgDecoration, index);
-        ResManager.Instance.LoadAsset(new ResManager.Asset(_assetItem, ResManager.AssetType.Sprite), (ResManager.Asset obj) =>
+        string spriteUrl = string.Format(this._formatImgDecoration, index);
+        ResManager.Instance.LoadAsset(new ResManager.Asset(spriteUrl, ResManager.AssetType.Sprite), (ResManager.Asset obj) =>
         {
             obj.cached = true;
 
-            GameObject _decorationItem = Instantiate(this._decorationItemPrefab) as GameObject;
+            GameObject decorationItem = Instantiate(this._decorationItemPrefab);
 
-            Transform _tf = _decorationItem.transform;
-            Vector3 _scale = _tf.localScale;
+            Transform decorationTf = decorationItem.transform;
+            Vector3 scale = decorationTf.localScale;
 
-            _tf.SetParent(this._mask);
+            decorationTf.SetParent(this._mask);
 
-            _decorationItem.GetComponent<SpriteRenderer>().sprite = obj.sprite;
+            decorationItem.GetComponent<SpriteRenderer>().sprite = obj.sprite;
 
             // Decorations stack without limit at a random spot, x from -0.7 to 0.9 and y from -0.4
             // to 0.4 in mask space.
-            _tf.localPosition = new Vector3(UnityEngine.Random.Range(-0.8F, 0.8F) + 0.1F, UnityEngine.Random.Range(-0.4F, 0.4F), 0);
-            _tf.localScale = _scale;
+            decorationTf.localPosition = new Vector3(UnityEngine.Random.Range(-0.8F, 0.8F) + 0.1F, UnityEngine.Random.Range(-0.4F, 0.4F), 0);
+            decorationTf.localScale = scale;
 
         });
 
@@ -193,13 +193,13 @@ public class Level1DesignCanvasController : BaseDesignPanel
         this._lip.Find("Default").GetComponent<RenderTexturePainter>().SortingLayerName = "Default";
         this._lip.Find("Base").GetComponent<RenderTexturePainter>().SortingLayerName = "Default";
         this._lip.Find("Cover").GetComponent<RenderTexturePainter>().SortingLayerName = "Default";
-        Transform _itemMask = this._lip.Find("ItemMask");
-        for (int i = 0, length = _itemMask.childCount; i < length; i++)
+        Transform itemMask = this._lip.Find("ItemMask");
+        for (int i = 0, length = itemMask.childCount; i < length; i++)
         {
-            SpriteRenderer _sr = _itemMask.GetChild(i).GetComponent<SpriteRenderer>();
+            SpriteRenderer itemRenderer = itemMask.GetChild(i).GetComponent<SpriteRenderer>();
             // Every lip part and added item is moved to the Default sorting layer to render in the
             // main view.
-            _sr.sortingLayerName = "Default";
+            itemRenderer.sortingLayerName = "Default";
         }
 
         // Flags the design as finished once the lip is placed.

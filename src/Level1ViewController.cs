@@ -39,7 +39,7 @@ public class Level1ViewController : MonoBehaviour
 	{
 		get
 		{
-			return this._onDoneChangeWorkCloth;
+			return _onDoneChangeWorkCloth;
 		}
 	}
 
@@ -47,7 +47,7 @@ public class Level1ViewController : MonoBehaviour
 	{
 		get
 		{
-			return this._onCloseChangeWorkCloth;
+			return _onCloseChangeWorkCloth;
 		}
 	}
 
@@ -55,7 +55,7 @@ public class Level1ViewController : MonoBehaviour
 	{
 		get
 		{
-			return this._onAfterChangeWorkCloth;
+			return _onAfterChangeWorkCloth;
 		}
 	}
 
@@ -69,7 +69,7 @@ public class Level1ViewController : MonoBehaviour
 
 	public void ModelWalkIn(float time, CallbackType.CallbackV callback = null)
 	{
-		this._model.DOLocalMoveX(0f, time, false).SetEase(Ease.OutSine).OnComplete(delegate
+		_model.DOLocalMoveX(0f, time, false).SetEase(Ease.OutSine).OnComplete(delegate
 		{
 			if (callback != null)
 			{
@@ -82,7 +82,7 @@ public class Level1ViewController : MonoBehaviour
 	{
 		// Stops at x = -10 rather than off screen. The caller hides the model by showing the story
 		// overlay afterwards.
-		this._model.DOLocalMoveX(-10f, time, false).SetEase(Ease.OutSine).OnComplete(delegate
+		_model.DOLocalMoveX(-10f, time, false).SetEase(Ease.OutSine).OnComplete(delegate
 		{
 			if (callback != null)
 			{
@@ -101,68 +101,68 @@ public class Level1ViewController : MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject = tool.CurrentCollider.gameObject;
-		if (gameObject.tag != "Model")
+		GameObject modelObject = tool.CurrentCollider.gameObject;
+		if (modelObject.tag != "Model")
 		{
 			return;
 		}
 		// The model's collider is removed at once so that a second drop during the tween cannot
 		// start the change again.
-		Object.DestroyImmediate(gameObject.GetComponent<BoxCollider2D>(), true);
-		float num = 0.7f;
-		UGUIDrag component = tool.GetComponent<UGUIDrag>();
-		component._isReleaseAutoBack = false;
-		component.IsCanDrag = false;
-		RectTransform component2 = component._dragTarget.GetComponent<RectTransform>();
-		Vector3 localScale = component2.localScale;
+		Object.DestroyImmediate(modelObject.GetComponent<BoxCollider2D>(), true);
+		float scaleTime = 0.7f;
+		UGUIDrag drag = tool.GetComponent<UGUIDrag>();
+		drag._isReleaseAutoBack = false;
+		drag.IsCanDrag = false;
+		RectTransform dragRect = drag._dragTarget;
+		Vector3 localScale = dragRect.localScale;
 		Sequence sequence = DOTween.Sequence();
-		sequence.Append(component2.DOAnchorPos(new Vector2(0f, 130f), 0.4f, false));
+		sequence.Append(dragRect.DOAnchorPos(new Vector2(0f, 130f), 0.4f, false));
 		// Adding 2 to the scale gives, for example, 1 → 3 over 0.7 s, so the item swells over the
 		// body before it is destroyed.
-		sequence.Append(component2.DOScale(localScale + new Vector3(2f, 2f, 0f), num).OnComplete(delegate
+		sequence.Append(dragRect.DOScale(localScale + new Vector3(2f, 2f, 0f), scaleTime).OnComplete(delegate
 		{
-			this.OnDoneChangeWorkCloth.Invoke();
-			Object.DestroyImmediate(component2.gameObject, true);
-			if (null != this._changeParticle)
+			OnDoneChangeWorkCloth.Invoke();
+			Object.DestroyImmediate(dragRect.gameObject, true);
+			if (null != _changeParticle)
 			{
-				this._changeParticle.Play();
+				_changeParticle.Play();
 			}
-			this.ChangeWorkCloth();
+			ChangeWorkCloth();
 			// This is passed the tool before the tool is destroyed two seconds later. That order
 			// is required because the object must still exist here.
-			this._missionController.CheckShowDoneMark(tool.gameObject);
+			_missionController.CheckShowDoneMark(tool.gameObject);
 		}));
 		sequence.AppendInterval(1f);
 		sequence.AppendCallback(delegate
 		{
-			this.OnCloseChangeWorkCloth.Invoke();
+			OnCloseChangeWorkCloth.Invoke();
 		});
 		sequence.AppendInterval(1f);
 		sequence.AppendCallback(delegate
 		{
-			this.OnAfterChangeWorkCloth.Invoke();
+			OnAfterChangeWorkCloth.Invoke();
 			Object.DestroyImmediate(tool.gameObject, true);
 			// Switching to the half view destroys _wholeWorkCloth. It must come after
 			// ChangeWorkCloth has enabled it.
-			this.ChangeModelHalf(true);
+			ChangeModelHalf(true);
 		});
 	}
 
 	public void ChangeWorkCloth()
 	{
 		// The field is nulled after destruction, so this method can run only once per scene load.
-		Object.DestroyImmediate(this._wholeDefaultCloth.gameObject, true);
-		this._wholeDefaultCloth = null;
-		this._wholeWorkCloth.enabled = true;
-		AudioManager.Instance.PlaySoundEffect(this._changeClothVO, 1f, 0f);
+		Object.DestroyImmediate(_wholeDefaultCloth.gameObject, true);
+		_wholeDefaultCloth = null;
+		_wholeWorkCloth.enabled = true;
+		AudioManager.Instance.PlaySoundEffect(_changeClothVO, 1f, 0f);
 	}
 
 	private void ChangeModelSize(Vector3 toPos, Vector3 toScale, float time, CallbackType.CallbackV callback = null)
 	{
 		// Move and scale run with the same duration, but only the scale tween carries the
 		// callback.
-		this._model.DOLocalMove(toPos, time, false).SetEase(Ease.Linear);
-		this._model.DOScale(toScale, time).SetEase(Ease.Linear).OnComplete(delegate
+		_model.DOLocalMove(toPos, time, false).SetEase(Ease.Linear);
+		_model.DOScale(toScale, time).SetEase(Ease.Linear).OnComplete(delegate
 		{
 			if (callback != null)
 			{
@@ -173,73 +173,70 @@ public class Level1ViewController : MonoBehaviour
 
 	public void ChangeModelHalf(bool isHalf)
 	{
-		Vector3 vector;
-		float num;
+		Vector3 modelPos;
+		float modelScale;
 		if (isHalf)
 		{
-			vector = new Vector3(0f, -0.5f, 0f);
-			num = 1.05f;
+			modelPos = new Vector3(0f, -0.5f, 0f);
+			modelScale = 1.05f;
 		}
 		else
 		{
-			vector = new Vector3(0f, 2.72f, 0f);
-			num = 0.39f;
+			modelPos = new Vector3(0f, 2.72f, 0f);
+			modelScale = 0.39f;
 		}
-		Vector3 vector2 = new Vector3(num, num, 1f);
-		float num2 = 1f;
-		this.ChangeModelSize(vector, vector2, num2, delegate
+		Vector3 scale = new Vector3(modelScale, modelScale, 1f);
+		ChangeModelSize(modelPos, scale, 1f, delegate
 		{
 			// The whole-body work cloth is destroyed, so calling with false afterwards cannot
 			// bring the whole view back dressed.
 			if (isHalf)
 			{
-				this._halfCloth.enabled = true;
-				Object.DestroyImmediate(this._wholeWorkCloth.gameObject, true);
+				_halfCloth.enabled = true;
+				Object.DestroyImmediate(_wholeWorkCloth.gameObject, true);
 			}
 			else
 			{
-				this._halfCloth.enabled = false;
+				_halfCloth.enabled = false;
 			}
 		});
 	}
 
 	public void ChangeHalfModelSmall(bool isSmall)
 	{
-		Vector3 vector;
-		float num;
+		Vector3 modelPos;
+		float modelScale;
 		if (isSmall)
 		{
 			// Small and big both revert to (0, -0.5) at 1.05, the same half-view pose that
 			// ChangeModelHalf(true) sets.
-			vector = new Vector3(0f, -1.2f, 0f);
-			num = 0.95f;
+			modelPos = new Vector3(0f, -1.2f, 0f);
+			modelScale = 0.95f;
 		}
 		else
 		{
-			vector = new Vector3(0f, -0.5f, 0f);
-			num = 1.05f;
+			modelPos = new Vector3(0f, -0.5f, 0f);
+			modelScale = 1.05f;
 		}
-		Vector3 vector2 = new Vector3(num, num, 1f);
-		float num2 = 0.3f;
-		this.ChangeModelSize(vector, vector2, num2, null);
+		Vector3 scale = new Vector3(modelScale, modelScale, 1f);
+		ChangeModelSize(modelPos, scale, 0.3f, null);
 	}
 
 	public void ChangeHalfModelBig(bool isBig)
 	{
-		Vector3 vector;
-		float num;
+		Vector3 modelPos;
+		float modelScale;
 		if (isBig)
 		{
-			vector = new Vector3(-0.4f, -2.47f, 0f);
-			num = 1.3f;
+			modelPos = new Vector3(-0.4f, -2.47f, 0f);
+			modelScale = 1.3f;
 		}
 		else
 		{
-			vector = new Vector3(0f, -0.5f, 0f);
-			num = 1.05f;
+			modelPos = new Vector3(0f, -0.5f, 0f);
+			modelScale = 1.05f;
 		}
-		Vector3 vector2 = new Vector3(num, num, 1f);
-		float num2 = 0.3f;
-		this.ChangeModelSize(vector, vector2, num2, null);
+		Vector3 scale = new Vector3(modelScale, modelScale, 1f);
+		ChangeModelSize(modelPos, scale, 0.3f, null);
 	}
 }

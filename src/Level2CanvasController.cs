@@ -52,8 +52,8 @@ public class Level2CanvasController : BaseUICanvas
         // Refreshes the done marks on every tool each time the bench is shown or hidden.
         for (int i = 0; i < _arrayTool.Length; i++)
         {
-            RectTransform _tool = _arrayTool[i];
-            _missionController.CheckShowDoneMark(_tool.gameObject); 
+            RectTransform tool = _arrayTool[i];
+            _missionController.CheckShowDoneMark(tool.gameObject); 
         }
     }
 

@@ -80,14 +80,12 @@ public class Level2CoffeeCanvasController : BaseDesignPanel
         _tipFinger.enabled = true;
         _tipFinger.DOKill();
         _tipFinger.GetComponent<RectTransform>().DOKill();
-        Vector2 v2 = fromRectTransform.anchoredPosition;
-        _tipFinger.GetComponent<RectTransform>().anchoredPosition = v2;
+        _tipFinger.GetComponent<RectTransform>().anchoredPosition = fromRectTransform.anchoredPosition;
         Color c = _tipFinger.color;
         _tipFinger.color = new Color(c.r, c.g, c.b, 1);
         if (fromRectTransform != toRectTransform)
         {
-            Vector2 v2_2 = toRectTransform.anchoredPosition;
-            _tipFinger.GetComponent<RectTransform>().DOAnchorPos(v2_2, 1.0f).SetLoops(-1, LoopType.Restart);
+            _tipFinger.GetComponent<RectTransform>().DOAnchorPos(toRectTransform.anchoredPosition, 1.0f).SetLoops(-1, LoopType.Restart);
         }
         else
         {
@@ -118,54 +116,53 @@ public class Level2CoffeeCanvasController : BaseDesignPanel
         drag._isReleaseAutoBack = false;
         drag.IsCanDrag = false;
 
-        UGUIDrag _drag = _beanBag.GetComponent<UGUIDrag>();
-        RectTransform _rt = _drag._dragTarget;
-        Vector3 _oriRtLocalPos = _rt.anchoredPosition;
-        Vector3 _oriCapLocalPos = _bottleCap.localPosition;
-        Image _bean = _rt.Find("Bean").GetComponent<Image>();
-        Sequence _beanSeq = DOTween.Sequence();
-        _beanSeq.Append(_rt.DOAnchorPos(_triggerPosBox.anchoredPosition, 0.6f));
-        _beanSeq.Join(_rt.DOLocalRotate(new Vector3(0, 0, 80), 0.6f));
+        RectTransform rt = drag._dragTarget;
+        Vector3 oriBagPos = rt.anchoredPosition;
+        Vector3 oriCapLocalPos = _bottleCap.localPosition;
+        Image bean = rt.Find("Bean").GetComponent<Image>();
+        Sequence beanSeq = DOTween.Sequence();
+        beanSeq.Append(rt.DOAnchorPos(_triggerPosBox.anchoredPosition, 0.6f));
+        beanSeq.Join(rt.DOLocalRotate(new Vector3(0, 0, 80), 0.6f));
         // The cap offset and angle match the water step, so both pours open the bottle the same
         // way.
-        _beanSeq.Join(_bottleCap.DOLocalMove(new Vector3(-0.6f, 0.86f), 0.5f));
-        _beanSeq.Join(_bottleCap.DOLocalRotate(new Vector3(0, 0, 30), 0.5f));
-        _beanSeq.AppendCallback(() =>
+        beanSeq.Join(_bottleCap.DOLocalMove(new Vector3(-0.6f, 0.86f), 0.5f));
+        beanSeq.Join(_bottleCap.DOLocalRotate(new Vector3(0, 0, 30), 0.5f));
+        beanSeq.AppendCallback(() =>
         {
             AudioManager.Instance.PlaySoundEffect(_effectPutBean, 1);
-            _bean.enabled = true;
+            bean.enabled = true;
             _bottleBean.enabled = true;
             _bottleBean.DOFade(0f, 0.6f).From();
         });
         // Two fade pulses make the beans look as if they are falling out of the bag.
-        _beanSeq.Append(_bean.DOFade(1, 0.4f));
-        _beanSeq.Append(_bean.DOFade(0, 0.1f));
-        _beanSeq.Append(_bean.DOFade(1, 0.4f));
-        _beanSeq.Append(_bean.DOFade(0, 0.1f));
+        beanSeq.Append(bean.DOFade(1, 0.4f));
+        beanSeq.Append(bean.DOFade(0, 0.1f));
+        beanSeq.Append(bean.DOFade(1, 0.4f));
+        beanSeq.Append(bean.DOFade(0, 0.1f));
 
-        _beanSeq.Append(_rt.DOAnchorPos(_oriRtLocalPos, 0.3f));
-        _beanSeq.Join(_rt.DOLocalRotate(new Vector3(0, 0, 0), 0.3f));
-        _beanSeq.Join(_bottleCap.DOLocalMove(_oriCapLocalPos, 0.2f));
-        _beanSeq.Join(_bottleCap.DOLocalRotate(new Vector3(0, 0, 0), 0.2f));
-        _beanSeq.AppendCallback(() =>
+        beanSeq.Append(rt.DOAnchorPos(oriBagPos, 0.3f));
+        beanSeq.Join(rt.DOLocalRotate(new Vector3(0, 0, 0), 0.3f));
+        beanSeq.Join(_bottleCap.DOLocalMove(oriCapLocalPos, 0.2f));
+        beanSeq.Join(_bottleCap.DOLocalRotate(new Vector3(0, 0, 0), 0.2f));
+        beanSeq.AppendCallback(() =>
         {
             AudioManager.Instance.PlaySoundEffect(_effectPutCap, 1);
-            _drag.BackPosition();
+            drag.BackPosition();
         });
-        _beanSeq.AppendInterval(1);
-        _beanSeq.AppendCallback(() =>
+        beanSeq.AppendInterval(1);
+        beanSeq.AppendCallback(() =>
         {
             AudioManager.Instance.PlaySoundEffect(ResPath.SFX_TOOLBAR_OUT, 1);
         });
         // Slides the bag off at x = 545 and brings the glass in at x = 193, then moves the hint to
         // the glass.
-        _beanSeq.Append(_beanBag.DOAnchorPosX(545f, 0.6f));
-        _beanSeq.AppendCallback(() =>
+        beanSeq.Append(_beanBag.DOAnchorPosX(545f, 0.6f));
+        beanSeq.AppendCallback(() =>
         {
             AudioManager.Instance.PlaySoundEffect(ResPath.SFX_TOOLBAR_ENTER, 1);
         });
-        _beanSeq.Append(_waterGlass.DOAnchorPosX(193, 0.6f));
-        _beanSeq.AppendCallback(() => { _beanBag.gameObject.SetActive(false); TipAction(_posWaterGlass, _posBottle); _waterGlass.GetComponent<UGUIDrag>().IsCanDrag = true; });
+        beanSeq.Append(_waterGlass.DOAnchorPosX(193, 0.6f));
+        beanSeq.AppendCallback(() => { _beanBag.gameObject.SetActive(false); TipAction(_posWaterGlass, _posBottle); _waterGlass.GetComponent<UGUIDrag>().IsCanDrag = true; });
 
 
 
@@ -195,20 +192,20 @@ public class Level2CoffeeCanvasController : BaseDesignPanel
 
 
         RectTransform rt = drag._dragTarget;
-        Vector3 OriRtLocalPos = rt.anchoredPosition;
-        Vector3 OriCapLocalPos = _bottleCap.localPosition;
+        Vector3 oriGlassPos = rt.anchoredPosition;
+        Vector3 oriCapLocalPos = _bottleCap.localPosition;
 
         Image state1 = rt.Find("State1").GetComponent<Image>();
         Image state2 = rt.Find("State2").GetComponent<Image>();
         Image state3 = rt.Find("State3").GetComponent<Image>();
         Image state4 = rt.Find("State4").GetComponent<Image>();
 
-        Sequence _seq = DOTween.Sequence();
-        _seq.Append(rt.DOAnchorPos(_triggerPosGlass.anchoredPosition, 0.6f));
-        _seq.Join(rt.DOLocalRotate(new Vector3(0, 0, 25), 0.6f));
-        _seq.Join(_bottleCap.DOLocalMove(new Vector3(-0.6f, 0.86f), 0.5f));
-        _seq.Join(_bottleCap.DOLocalRotate(new Vector3(0, 0, 30), 0.5f));
-        _seq.AppendCallback(() =>
+        Sequence waterSeq = DOTween.Sequence();
+        waterSeq.Append(rt.DOAnchorPos(_triggerPosGlass.anchoredPosition, 0.6f));
+        waterSeq.Join(rt.DOLocalRotate(new Vector3(0, 0, 25), 0.6f));
+        waterSeq.Join(_bottleCap.DOLocalMove(new Vector3(-0.6f, 0.86f), 0.5f));
+        waterSeq.Join(_bottleCap.DOLocalRotate(new Vector3(0, 0, 30), 0.5f));
+        waterSeq.AppendCallback(() =>
         {
             AudioManager.Instance.PlaySoundEffect(_effectPutWater, 1);
             state1.enabled = false;
@@ -218,23 +215,23 @@ public class Level2CoffeeCanvasController : BaseDesignPanel
             before.DOFade(0, 1).From();
         });
         // The glass shows states 1 to 4 at 0.5 s steps as it empties.
-        _seq.AppendInterval(0.5f);
-        _seq.AppendCallback(() =>
+        waterSeq.AppendInterval(0.5f);
+        waterSeq.AppendCallback(() =>
         {
             state2.enabled = false;
             state3.enabled = true;
         });
-        _seq.AppendInterval(0.5f);
-        _seq.AppendCallback(() =>
+        waterSeq.AppendInterval(0.5f);
+        waterSeq.AppendCallback(() =>
         {
             state3.enabled = false;
             state4.enabled = true;
         });
-        _seq.Append(rt.DOAnchorPos(OriRtLocalPos, 0.3f));
-        _seq.Join(rt.DOLocalRotate(new Vector3(0, 0, 0), 0.3f));
-        _seq.Join(_bottleCap.DOLocalMove(OriCapLocalPos, 0.2f));
-        _seq.Join(_bottleCap.DOLocalRotate(new Vector3(0, 0, 0), 0.2f));
-        _seq.AppendCallback(() =>
+        waterSeq.Append(rt.DOAnchorPos(oriGlassPos, 0.3f));
+        waterSeq.Join(rt.DOLocalRotate(new Vector3(0, 0, 0), 0.3f));
+        waterSeq.Join(_bottleCap.DOLocalMove(oriCapLocalPos, 0.2f));
+        waterSeq.Join(_bottleCap.DOLocalRotate(new Vector3(0, 0, 0), 0.2f));
+        waterSeq.AppendCallback(() =>
         {
             AudioManager.Instance.PlaySoundEffect(_effectPutCap, 1);
             drag.BackPosition();

@@ -90,26 +90,26 @@ public class Level2PaintColorCanvasController : BaseDesignPanel
 
             // Fixed name lets the next call find and replace the previous pattern, so at most one
             // pattern child stays under _mask.
-            string defalutName = "DesignPattern";
+            string patternName = "DesignPattern";
 
-            Transform oldPattern = _mask.transform.Find(defalutName);
+            Transform oldPattern = _mask.transform.Find(patternName);
             if (null != oldPattern)
             {
                 DestroyImmediate(oldPattern.gameObject, true);
             }
 
-            GameObject target = Instantiate(_patternItemPrefab);
-            target.name = defalutName;
-            Transform targetTF = target.transform;
+            GameObject patternItem = Instantiate(_patternItemPrefab);
+            patternItem.name = patternName;
+            Transform patternTF = patternItem.transform;
             // Local position and scale are read before SetParent and written back after it,
             // because reparenting keeps world values and would change the local ones.
-            Vector3 localPosition = targetTF.localPosition;
-            Vector3 localScale = targetTF.localScale;
-            targetTF.SetParent(_mask);
-            target.GetComponent<SpriteRenderer>().sprite = obj.sprite;
+            Vector3 localPosition = patternTF.localPosition;
+            Vector3 localScale = patternTF.localScale;
+            patternTF.SetParent(_mask);
+            patternItem.GetComponent<SpriteRenderer>().sprite = obj.sprite;
 
-            targetTF.localPosition = localPosition;
-            targetTF.localScale = localScale;
+            patternTF.localPosition = localPosition;
+            patternTF.localScale = localScale;
 
             PlayChangeEffect();
         }
@@ -132,18 +132,18 @@ public class Level2PaintColorCanvasController : BaseDesignPanel
         {
             obj.cached = true;
 
-            GameObject target = Instantiate(_decorationItemPrefab);
-            Transform targetTF = target.transform;
+            GameObject decorationItem = Instantiate(_decorationItemPrefab);
+            Transform decorationTF = decorationItem.transform;
             // Decorations start 0.4 larger than the prefab on x and y; z stays unchanged. Example:
             // prefab scale 1 gives 1.4.
-            Vector3 localScale = targetTF.localScale + new Vector3(0.4f, 0.4f, 0f);
-            targetTF.SetParent(_mask);
-            target.GetComponent<SpriteRenderer>().sprite = obj.sprite;
+            Vector3 localScale = decorationTF.localScale + new Vector3(0.4f, 0.4f, 0f);
+            decorationTF.SetParent(_mask);
+            decorationItem.GetComponent<SpriteRenderer>().sprite = obj.sprite;
 
             // Random spot within ±1.8 horizontally and ±0.4 vertically of _mask's origin, so
             // repeated decorations spread out instead of stacking.
-            targetTF.localPosition = new Vector3(Random.Range(-1.8f, 1.8f), Random.Range(-0.4f, 0.4f));
-            targetTF.localScale = localScale;
+            decorationTF.localPosition = new Vector3(Random.Range(-1.8f, 1.8f), Random.Range(-0.4f, 0.4f));
+            decorationTF.localScale = localScale;
         }
         );
     }
@@ -177,8 +177,8 @@ public class Level2PaintColorCanvasController : BaseDesignPanel
         int childCount = _mask.childCount;
         for (int i = 0; i < childCount; i++)
         {
-            var mask = _mask.GetChild(i).GetComponent<SpriteRenderer>();
-            mask.sortingLayerName = "Default";
+            var childRenderer = _mask.GetChild(i).GetComponent<SpriteRenderer>();
+            childRenderer.sortingLayerName = "Default";
         }
         _isMissionDone = true;
     }

@@ -120,11 +120,11 @@ public class Level2PuzzleCanvasController : BaseDesignPanel
             // Removing the slot's collider stops a second drop from counting on the same slot.
             DestroyImmediate(tool.CurrentCollider.gameObject.GetComponent<BoxCollider2D>(), true);
 
-            SpriteRenderer sp = _arrayWhole[index];
-            Image img = _arrayItem[index];
-            sp.enabled = true;
+            SpriteRenderer whole = _arrayWhole[index];
+            Image item = _arrayItem[index];
+            whole.enabled = true;
             DestroyImmediate(tool.GetComponent<UGUIDrag>()._dragTarget.gameObject, true);
-            DestroyImmediate(img.gameObject, true);
+            DestroyImmediate(item.gameObject, true);
             index++;
             _step++;
             UpdateCount(_step);
@@ -135,9 +135,9 @@ public class Level2PuzzleCanvasController : BaseDesignPanel
     /// <summary>
     /// Loads the number sprite for the current count, e.g. 3 loads ".../Number/3.png".
     /// </summary>
-    private void UpdateCount(int index)
+    private void UpdateCount(int count)
     {
-        string spriteUrl = string.Format("Level2/DesignPuzzle/Number/{0}.png", index);
+        string spriteUrl = string.Format("Level2/DesignPuzzle/Number/{0}.png", count);
         ResManager.Instance.LoadAsset(new ResManager.Asset(spriteUrl, ResManager.AssetType.Sprite, ResManager.AssetPath.StreamingAssets), obj =>
         {
             _doneIndex.sprite = obj.sprite;
@@ -146,14 +146,14 @@ public class Level2PuzzleCanvasController : BaseDesignPanel
         );
     }
 
-    private void UpdateProgress(int index)
+    private void UpdateProgress(int count)
     {
         // Fill amount is the share of pieces placed, e.g. 3 pieces give 0.75.
-        float value = index / 4f;
+        float fillAmount = count / 4f;
 
         // Kills any running fill tween so quick drops do not fight over the bar.
         _progress.DOKill();
-        _progress.DOFillAmount(value, 0.4f).OnComplete(delegate
+        _progress.DOFillAmount(fillAmount, 0.4f).OnComplete(delegate
         {
             // Completion is checked only after the fill finishes, so the bar visibly reaches full
             // before the panel closes.

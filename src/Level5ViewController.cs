@@ -197,19 +197,19 @@ public class Level5ViewController : MonoBehaviour
 
 		// Removing the target collider stops the cloth from being applied twice.
 		DestroyImmediate(go.GetComponent<BoxCollider2D>(), true);
-        float moveTime = 0.7f;
+        float scaleTime = 0.7f;
         UGUIDrag drag = tool.GetComponent<UGUIDrag>();
         drag._isReleaseAutoBack = false;
         drag.IsCanDrag = false;
         // The item's back effect is saved so it can snap home instantly now and regain its usual
         // effect after the 1 s pause.
         UGUIDrag.DragBackEffect backEffect = drag._backEffect;
-        RectTransform rectT = drag._dragTarget.GetComponent<RectTransform>();
+        RectTransform rectT = drag._dragTarget;
         Vector3 scale = rectT.localScale;
 
         Sequence mySequence = DOTween.Sequence();
         // The item grows by 2 over 0.7 s while its 0.4 s move to (0, 130) runs alongside.
-        mySequence.Append(rectT.DOScale(scale + new Vector3(2f, 2f, 0f), moveTime));
+        mySequence.Append(rectT.DOScale(scale + new Vector3(2f, 2f, 0f), scaleTime));
         mySequence.Join(rectT.DOAnchorPos(new Vector2(0f, 130f), 0.4f));
         mySequence.AppendCallback(()=>
         {
@@ -242,17 +242,17 @@ public class Level5ViewController : MonoBehaviour
             return;
 
         DestroyImmediate(go.GetComponent<BoxCollider2D>(), true);
-        float moveTime = 0.7f;
+        float scaleTime = 0.7f;
         UGUIDrag drag = tool.GetComponent<UGUIDrag>();
         drag._isReleaseAutoBack = false;
         drag.IsCanDrag = false;
         UGUIDrag.DragBackEffect backEffect = drag._backEffect;
-        RectTransform rectT = drag._dragTarget.GetComponent<RectTransform>();
+        RectTransform rectT = drag._dragTarget;
         Vector3 scale = rectT.localScale;
 
         Sequence mySequence = DOTween.Sequence();
         // Shoes grow less, by 0.6, and land lower, at (0, -290), than clothes.
-        mySequence.Append(rectT.DOScale(scale + new Vector3(0.6f, 0.6f, 0f), moveTime));
+        mySequence.Append(rectT.DOScale(scale + new Vector3(0.6f, 0.6f, 0f), scaleTime));
         mySequence.Join(rectT.DOAnchorPos(new Vector2(0f, -290f), 0.4f));
         mySequence.AppendCallback(()=>
         {

@@ -115,8 +115,8 @@ public class Level6FlowerController : BaseDesignPanel
         sequence.Append(dragTarget.DOScale(Vector3.one, 0.4f));
         sequence.AppendCallback(() =>
         {
-            var efg = _putInParticle.GetComponent<RectTransform>();
-            efg.anchoredPosition = targetPos.anchoredPosition;
+            var particleRect = _putInParticle.GetComponent<RectTransform>();
+            particleRect.anchoredPosition = targetPos.anchoredPosition;
             _putInParticle.Play();
             AudioManager.Instance.PlaySoundEffect(_putEffect, 1F, 0F);
             // Removing the slot's BoxCollider2D keeps a second piece from triggering the same

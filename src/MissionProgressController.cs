@@ -71,14 +71,14 @@ public class MissionProgressController : MonoBehaviour
             return;
         }
         // record
-        string _markObjName = markObject.name;
+        string markObjName = markObject.name;
         // Tasks are keyed by GameObject name, so two different objects sharing a name count as one
         // task and the second is ignored.
-        if (this._listDoneObj.Contains(_markObjName))
+        if (this._listDoneObj.Contains(markObjName))
         {
             return;
         }
-        this._listDoneObj.Add(_markObjName);
+        this._listDoneObj.Add(markObjName);
 
         // Completes any running fill tween first, at the count it was started for, so rapid
         // completions each get their effect and milestone; the last call's target wins.
@@ -87,17 +87,17 @@ public class MissionProgressController : MonoBehaviour
        
 
         // set progress
-        float _targetFillAmount = (_currentMissionDone * 1.0F) / _totalMissionCount;
+        float targetFillAmount = (_currentMissionDone * 1.0F) / _totalMissionCount;
         // With a positive total this is negative only if the count was set negative from the
         // Inspector.
-        if (_targetFillAmount < 0.0F)
+        if (targetFillAmount < 0.0F)
         {
             return;
         }
 
         // Example: 3 of 4 done tweens the fill to 0.75 over half a second; effect, milestone and
         // finish all wait for it to complete.
-        this._progress.DOFillAmount(_targetFillAmount, 0.5F).OnComplete(() =>
+        this._progress.DOFillAmount(targetFillAmount, 0.5F).OnComplete(() =>
         {
             // effect
             if (!this._listNotAutoPlayDoneEffect.Contains(markObject))
@@ -109,11 +109,11 @@ public class MissionProgressController : MonoBehaviour
             // milestone reached
             if (null != this._arrayMilestone && this._arrayMilestone.Length > 0)
             {
-                for (int _i = 0; _i < this._arrayMilestone.Length; _i++)
+                for (int i = 0; i < this._arrayMilestone.Length; i++)
                 {
                     // The current count, not the milestone index, is passed to listeners; break
                     // ensures one invoke even if the array repeats a value.
-                    if (this._currentMissionDone == this._arrayMilestone[_i])
+                    if (this._currentMissionDone == this._arrayMilestone[i])
                     {
                         this._onMilestone.Invoke(this._currentMissionDone);
                         break;
@@ -134,44 +134,44 @@ public class MissionProgressController : MonoBehaviour
 
     public void CheckShowDoneMark(GameObject markObject)
     {
-        string _assetName = "MissionDoneMark";
+        string assetName = "MissionDoneMark";
 
-        string _markObjName = markObject.name;
+        string markObjName = markObject.name;
         // Shows the mark only for tasks already recorded as done, and only once, since the child
         // is renamed to the asset name below.
-        if (!this._listDoneObj.Contains(_markObjName) || null != markObject.GetComponent<RectTransform>().Find(_assetName))
+        if (!this._listDoneObj.Contains(markObjName) || null != markObject.GetComponent<RectTransform>().Find(assetName))
         {
             return;
         }
         _hasShowDoneMark = true;
 
-        RectTransform _rt = Instantiate<RectTransform>(Resources.Load<RectTransform>(_assetName));
-        _rt.gameObject.name = _assetName;
+        RectTransform doneMark = Instantiate<RectTransform>(Resources.Load<RectTransform>(assetName));
+        doneMark.gameObject.name = assetName;
 
-        Vector2 _anchoredPosition = (_rt as RectTransform).anchoredPosition;
-        Vector3 _scale = _rt.localScale;
+        Vector2 anchoredPosition = doneMark.anchoredPosition;
+        Vector3 scale = doneMark.localScale;
 
-        _rt.SetParent(markObject.GetComponent<RectTransform>());
-        _rt.localPosition = Vector3.zero;
+        doneMark.SetParent(markObject.GetComponent<RectTransform>());
+        doneMark.localPosition = Vector3.zero;
         // The prefab's own anchored position is kept after reparenting so its designed offset
         // survives.
-        _rt.anchoredPosition = _anchoredPosition;
+        doneMark.anchoredPosition = anchoredPosition;
         // Starts at zero scale so the pop sequence grows it in from nothing.
-        _rt.localScale = Vector3.zero;
+        doneMark.localScale = Vector3.zero;
 
         // Effect
         AudioManager.Instance.PlaySoundEffect(ResPath.SFX_SHINY, 1.0F, 0.0F);
 
         // Anim
-        Sequence _deltaScaleSeq = DOTween.Sequence();
+        Sequence scaleSeq = DOTween.Sequence();
         // Overshoot and wobble steps relative to the prefab's scale, settling on it exactly after
         // 1.2 seconds in total.
-        _deltaScaleSeq.Append(_rt.DOScale(new Vector3(_scale.x + 1.1F, _scale.y + 1.1F, 1.0F), 0.2F));
-        _deltaScaleSeq.Append(_rt.DOScale(new Vector3(_scale.x + 0.3F, _scale.y - 0.1F, 1.0F), 0.2F));
-        _deltaScaleSeq.Append(_rt.DOScale(new Vector3(_scale.x - 0.1F, _scale.y + 0.3F, 1.0F), 0.2F));
-        _deltaScaleSeq.Append(_rt.DOScale(new Vector3(_scale.x + 0.2F, _scale.y + 0.0F, 1.0F), 0.2F));
-        _deltaScaleSeq.Append(_rt.DOScale(new Vector3(_scale.x + 0.0F, _scale.y + 0.1F, 1.0F), 0.2F));
-        _deltaScaleSeq.Append(_rt.DOScale(new Vector3(_scale.x + 0.0F, _scale.y + 0.0F, 1.0F), 0.2F));
+        scaleSeq.Append(doneMark.DOScale(new Vector3(scale.x + 1.1F, scale.y + 1.1F, 1.0F), 0.2F));
+        scaleSeq.Append(doneMark.DOScale(new Vector3(scale.x + 0.3F, scale.y - 0.1F, 1.0F), 0.2F));
+        scaleSeq.Append(doneMark.DOScale(new Vector3(scale.x - 0.1F, scale.y + 0.3F, 1.0F), 0.2F));
+        scaleSeq.Append(doneMark.DOScale(new Vector3(scale.x + 0.2F, scale.y + 0.0F, 1.0F), 0.2F));
+        scaleSeq.Append(doneMark.DOScale(new Vector3(scale.x + 0.0F, scale.y + 0.1F, 1.0F), 0.2F));
+        scaleSeq.Append(doneMark.DOScale(new Vector3(scale.x + 0.0F, scale.y + 0.0F, 1.0F), 0.2F));
 
     }
 

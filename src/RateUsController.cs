@@ -45,11 +45,11 @@ public class RateUsController : MonoBehaviour
         if (_listPreloadRes != null && _listPreloadRes.Length > 0)
         {
             _loadTotal = _listPreloadRes.Length;
-            foreach (var child in _listPreloadRes)
+            foreach (var handler in _listPreloadRes)
             {
                 // The loaded flag is ignored, so a failed load still counts toward completion. A
                 // handler that never calls back keeps the popup hidden.
-                child.DoPreloadRes((bool isLoaded) =>
+                handler.DoPreloadRes((bool isLoaded) =>
                 {
                     _loadIndex++;
                     // Fires exactly once, when the count reaches the array length; a handler
@@ -117,9 +117,9 @@ public class RateUsController : MonoBehaviour
         {
             // Runs only after the close tween ends; with an empty array nothing is released, and a
             // null array would throw here.
-            foreach (var child in _listPreloadRes)
+            foreach (var handler in _listPreloadRes)
             {
-                child.RemoveCachedRes();
+                handler.RemoveCachedRes();
             }
 
             GameObject.Destroy(gameObject);

@@ -187,7 +187,7 @@ public class RewardCanvasController : MonoBehaviour
 
     public void OnClickBox(int index)
     {
-        RectTransform cbox = null;
+        RectTransform chosenBox = null;
         for (int i = 0; i < _box.childCount; i++)
         {
             RectTransform childBox = _box.GetChild(i).GetComponent<RectTransform>();
@@ -195,7 +195,7 @@ public class RewardCanvasController : MonoBehaviour
             childBox.DOKill(false);
             if (i == index)
             {
-                cbox = childBox;
+                chosenBox = childBox;
                 continue;
             }
 
@@ -205,19 +205,19 @@ public class RewardCanvasController : MonoBehaviour
         }
 
         // An index outside the child range only hides every box and gives no reward.
-        if (null == cbox) return;
+        if (null == chosenBox) return;
 
         AudioManager.Instance.PlaySoundEffect(_openBoxEffect);
 
         _openBoxParticle.Play();
 
         // Scale is reset first so the relative +0.4 grow starts from exactly 1, giving 1.4.
-        cbox.localScale = Vector3.one;
+        chosenBox.localScale = Vector3.one;
         var sequence = DOTween.Sequence();
         sequence.Append(
-            cbox.DOScale(0.4f, 1.2f).SetRelative()
+            chosenBox.DOScale(0.4f, 1.2f).SetRelative()
         );
-        sequence.Join(cbox.DOAnchorPosX(0, 1.2f));
+        sequence.Join(chosenBox.DOAnchorPosX(0, 1.2f));
 
         sequence.AppendCallback(() =>
         {
@@ -225,8 +225,8 @@ public class RewardCanvasController : MonoBehaviour
             _titleChoose.DOScale(0, 0.1f);
             _titleNew.DOScale(0, 0.2f).From().SetEase(Ease.OutBounce);
 
-            cbox.Find("Close").GetComponent<Image>().enabled = false;
-            cbox.Find("Open").GetComponent<Image>().enabled = true;
+            chosenBox.Find("Close").GetComponent<Image>().enabled = false;
+            chosenBox.Find("Open").GetComponent<Image>().enabled = true;
 
             _tapArea.gameObject.SetActive(true);
         });
@@ -256,7 +256,7 @@ public class RewardCanvasController : MonoBehaviour
 
                 // Position and scale are captured before reparenting and then restored, so the
                 // item keeps its prefab placement under the new parent.
-                itemrect.SetParent(cbox.parent);
+                itemrect.SetParent(chosenBox.parent);
                 itemobj.GetComponent<Image>().sprite = obj.sprite;
                 itemobj.GetComponent<Image>().SetNativeSize();
 
@@ -274,7 +274,7 @@ public class RewardCanvasController : MonoBehaviour
 
                 var sequence2 = DOTween.Sequence();
                 sequence2.Append(
-                    cbox.Find("Open").GetComponent<Image>().DOFade(0, 1)
+                    chosenBox.Find("Open").GetComponent<Image>().DOFade(0, 1)
                 );
                 // If the player has not tapped Next, the game returns to the map on its own after
                 // the one-second fade and a three-second wait.
