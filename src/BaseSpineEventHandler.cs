@@ -19,7 +19,7 @@ public class BaseSpineEventHandler : MonoBehaviour {
 	private string _nextEventName;
 	private AudioClip _nextVO;
 	private float _voLength;
-	private float _waitPlayVoCount;
+	private float _voElapsedTime;
 	private bool _isPauseAnim;
 
 	[Header("Event Callback")]
@@ -79,7 +79,7 @@ public class BaseSpineEventHandler : MonoBehaviour {
 			_hasTriggerEventCallback = false;
 			OnEventCallback.Invoke (_nextEventName);
 			_voLength = _nextVO.length;
-			_waitPlayVoCount = 0;
+			_voElapsedTime = 0;
 			AudioManager.Instance.PlaySoundEffect (_nextVO);
 			_hasTriggerBeforeEventVOFinishCallback = true;
 			_lastEventName = _nextEventName;
@@ -92,8 +92,8 @@ public class BaseSpineEventHandler : MonoBehaviour {
 				return;
 			}
 			// Counts scaled frame time; a 2.5 s clip at 60 fps ends after about 150 frames.
-			if (_waitPlayVoCount < _voLength) {
-				_waitPlayVoCount += Time.deltaTime;
+			if (_voElapsedTime < _voLength) {
+				_voElapsedTime += Time.deltaTime;
 				return;
 			}
 			DoVOFinishAction ();
@@ -102,7 +102,7 @@ public class BaseSpineEventHandler : MonoBehaviour {
 	}
 
 	private void DoVOFinishAction() {
-		_waitPlayVoCount = 0;
+		_voElapsedTime = 0;
 		_voLength = 0f;
 		if (_isAutoPauseInTalk) {
 			PauseAnim ();

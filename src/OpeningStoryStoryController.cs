@@ -36,7 +36,7 @@ public class OpeningStoryStoryController : MonoBehaviour {
 	public RectTransform _btnSkip;
 	public Particle2DUGUI _particleBtnSkip;
 	
-	private Sequence _animList;
+	private Sequence _comicSeq;
 	
 	private int _currentComicIndex;
 	
@@ -91,7 +91,7 @@ public class OpeningStoryStoryController : MonoBehaviour {
 			HideText(_talk1);
 		});
 		
-		_animList = mySequence;
+		_comicSeq = mySequence;
 	}
 	
 	private void PlayComic2() {
@@ -119,7 +119,7 @@ public class OpeningStoryStoryController : MonoBehaviour {
 			HideText(_talk2);
 		});
 		
-		_animList = mySequence;
+		_comicSeq = mySequence;
 	}
 	
 	private void PlayComic3() {
@@ -159,7 +159,7 @@ public class OpeningStoryStoryController : MonoBehaviour {
 			HideText(_talk3);
 		});
 		
-		_animList = mySequence;
+		_comicSeq = mySequence;
 	}
 	
 	private void HideText(RectTransform bg) {
@@ -182,7 +182,7 @@ public class OpeningStoryStoryController : MonoBehaviour {
 	
 	public void DoNextComic() {
 		// Stops the panel's pending steps so their callbacks do not fire after the jump.
-		_animList.Kill();
+		_comicSeq.Kill();
 		
 		// Stop vo
 		if (!String.IsNullOrEmpty(_currentVOID)) {
